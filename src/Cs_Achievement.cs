@@ -286,25 +286,25 @@ public class Cs_Achievement : MonoBehaviour {
 		//최고층 달성
 		if (toplv >= 5) {
 			if (!blA1_0) {
-				Social.ReportProgress ("ACHIEVEMENT_ID_TOP_5", 100.0f, se);
+				Social.ReportProgress ("ACHIEVEMENT_ID_NEW_TOP_5", 100.0f, se);
 				Cs_Ad.instance.HideBanner();
 				blA1_0 = true;
 			}
 			if (toplv >= 10) {
 				if (!blA1_1) {
-					Social.ReportProgress ("ACHIEVEMENT_ID_TOP_10", 100.0f, se);
+					Social.ReportProgress ("ACHIEVEMENT_ID_NEW_TOP_10", 100.0f, se);
 					Cs_Ad.instance.HideBanner();
 					blA1_1 = true;
 				}
 				if (toplv >= 20) {
 					if (!blA1_2) {
-						Social.ReportProgress ("ACHIEVEMENT_ID_TOP_20", 100.0f, se);
+						Social.ReportProgress ("ACHIEVEMENT_ID_NEW_TOP_20", 100.0f, se);
 						Cs_Ad.instance.HideBanner();
 						blA1_2 = true;
 					}
 					if (toplv >= 30) {
 						if (!blA1_3) {
-							Social.ReportProgress ("ACHIEVEMENT_ID_TOP_30", 100.0f, se);
+							Social.ReportProgress ("ACHIEVEMENT_ID_NEW_TOP_30", 100.0f, se);
 							Cs_Ad.instance.HideBanner();
 							blA1_3 = true;
 						}
@@ -348,25 +348,25 @@ public class Cs_Achievement : MonoBehaviour {
 		//상품 선물상자보상 획득
 		if (gift >= 50) {
 			if (!blA3_0) {
-				Social.ReportProgress ("ACHIEVEMENT_ID_GIFT_50", 100.0f, se);
+				Social.ReportProgress ("ACHIEVEMENT_ID_OPEN_TOP_50", 100.0f, se);
 				Cs_Ad.instance.HideBanner();
 				blA3_0 = true;
 			}
 			if (gift >= 100) {
 				if (!blA3_1) {
-					Social.ReportProgress ("ACHIEVEMENT_ID_GIFT_100", 100.0f, se);
+					Social.ReportProgress ("ACHIEVEMENT_ID_OPEN_TOP_100", 100.0f, se);
 					Cs_Ad.instance.HideBanner();
 					blA3_1 = true;
 				}
 				if (gift >= 500) {
 					if (!blA3_2) {
-						Social.ReportProgress ("ACHIEVEMENT_ID_GIFT_500", 100.0f, se);
+						Social.ReportProgress ("ACHIEVEMENT_ID_OPEN_TOP_500", 100.0f, se);
 						Cs_Ad.instance.HideBanner();
 						blA3_2 = true;
 					}
 					if (gift >= 1000) {
 						if (!blA3_3) {
-							Social.ReportProgress ("ACHIEVEMENT_ID_GIFT_1000", 100.0f, se);
+							Social.ReportProgress ("ACHIEVEMENT_ID_OPEN_TOP_1000", 100.0f, se);
 							Cs_Ad.instance.HideBanner();
 							blA3_3 = true;
 						}
@@ -379,25 +379,25 @@ public class Cs_Achievement : MonoBehaviour {
 		//광고별 골드상품 획득
 		if (golden >= 10) {
 			if (!blA4_0) {
-				Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_10", 100.0f, se);
+				Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_TOP_10", 100.0f, se);
 				Cs_Ad.instance.HideBanner();
 				blA4_0 = true;
 			}
 			if (golden >= 50) {
 				if (!blA4_1) {
-					Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_50", 100.0f, se);
+					Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_TOP_50", 100.0f, se);
 					Cs_Ad.instance.HideBanner();
 					blA4_1 = true;
 				}
 				if (golden >= 100) {
 					if (!blA4_2) {
-						Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_100", 100.0f, se);
+						Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_TOP_100", 100.0f, se);
 						Cs_Ad.instance.HideBanner();
 						blA4_2 = true;
 					}
 					if (golden >= 500) {
 						if (!blA4_3) {
-							Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_500", 100.0f, se);
+							Social.ReportProgress ("ACHIEVEMENT_ID_GOLDEN_TOP_500", 100.0f, se);
 							Cs_Ad.instance.HideBanner();
 							blA4_3 = true;
 						}

@@ -858,6 +858,14 @@ public class Cs_Main : MonoBehaviour
         
     }
 
+    /// <summary>
+    /// Kinds of experience gain for Exp: ADD is the plain add, without type 0's doubling.
+    /// </summary>
+    public static class CHANGETYPE
+    {
+        public const int ADD = 1;
+    }
+
     public void Exp(int getXp, int type = 0)
     {
         // Type 0 counts double. For example, getXp 3 adds 6.

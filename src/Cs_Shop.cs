@@ -41,6 +41,7 @@ public class Cs_Shop : MonoBehaviour
         // place first.
         yield return new WaitForSeconds(1.0f);
         Shop_Spr_Top();
+        if (dontSeeInapp()) Open_Front();
     }
 
     public void BtnPanel_Shop()

@@ -169,7 +169,7 @@ public class DS_ShopBtn : MonoBehaviour {
             DS_Shop.instance.Mng_ShopBtn(false);
 
             // Gold is a long, so it is stored as a string. Diamonds go to the "di" int pref.
-            PlayerPrefs.SetString("S2gold", Cs_Stage2.instance.inGold.ToString());
+            PlayerPrefs.SetString("s2gold", Cs_Stage2.instance.inGold.ToString());
 
         }
         else
