@@ -89,6 +89,12 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t && !c.destroyed) return t;
             return default(T);
         }
+        public T[] GetComponents<T>()
+        {
+            var found = new List<T>();
+            foreach (var c in components) if (c is T t && !c.destroyed) found.Add(t);
+            return found.ToArray();
+        }
         public Component GetComponent(Type type)
         {
             foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
