@@ -516,6 +516,7 @@ static class Scenes
         var damage = Prefab("efDamage");
         Add<UILabel>(damage);
         Add<TweenPosition>(damage).duration = 0.6f;
+        var fade = Add<TweenAlpha>(damage); fade.from = 1f; fade.to = 0f; fade.duration = 0.6f;
         b.efDamage = damage;
         gm.pfBoss = boss;
 
