@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>The drop stage, the dungeon panel and run, the back key, quit and reset.</summary>
+public class StagesTests
+{
+    /// <summary>An advanced player (level 30, 15th top, 100 diamonds; drop stage level 25, s2nt 8, its tutorial done),
+    /// with no notice or front offer; extra prefs override.</summary>
+    static Play Player(int seed = 1, params (string, object)[] extra)
+    {
+        var play = new Play(seed);
+        var prefs = new List<(string, object)> { ("lv", 30), ("iv", 15), ("fd", 4), ("gt", 5), ("nt", 16), ("di", 100), ("by", 10),
+            ("active_notice", "1.99.1"), ("vc", "1.99.1"), ("gold", "500000000"), ("date", "991231"),
+            ("s2lv", 25), ("s2iv", 10), ("s2nt", 8), ("s2gold", "90000000"), ("s2tuto", 1) };
+        for (int i = 0; i < 20; i++) prefs.Add(("inven" + i, i < 15 ? i % 12 + 3 : 0));
+        for (int i = 0; i < 15; i++) prefs.Add(("S2inv" + i, i < 10 ? i % 6 + 1 : 0));
+        play.Seed(prefs.Concat(extra).ToArray());
+        return play;
+    }
+
+    static string Binary(DateTime t) { return t.ToBinary().ToString(); }
+
+    static readonly string[] ToDropStage = { "tap Title", "wait 1", "call Cs_Stage2.Btn_Move_Drop_Stage", "show uiLoadingPage", "wait 2.1" };
+
+    [Fact]
+    public void DropStagePlaysThroughAndBack()
+    {
+        // Seed 5: the event drawn on arrival is the creature, 20-29 s later. Merging two 8s (s2nt 8)
+        // always merges directly, with no chance panel.
+        using var play = Player(5, ("S2inv0", 0), ("S2inv1", 0), ("S2inv5", 8), ("S2inv6", 8), ("s2xp", 790));
+        var o = play.Run(ToDropStage.Concat(new[] {
+            "call Cs_Stage2.BtnBuyTop", "call Cs_Stage2.BtnBuyTop", "pref s2gold",
+            "tap S2inv2", "wait 0.25", "show pfDropEffect(Clone)",
+            "drag S2inv5 S2inv6", "wait 1", "call Cs_Main.BtnClose_inList goPnLvUp", "call Cs_Main.BtnClose_inList goPnNew",
+            "drag S2inv3 S2inv4", "drag S2inv7 Btn_Sell", "call Cs_Shop.BtnSellTop", "hold S2inv8 1.2", "tap S2inv5",
+            "wait 30" }).Concat(Enumerable.Repeat("tap pfEvent(Clone)", 5)).Concat(new[] {
+            "wait 25", "call Cs_Stage2.Btn_Move_Drag_Stage", "wait 2.1", "show" }).ToArray());
+        Assert.Contains("uiLoadingPage: shown, at (1200, 0, 0), sprite Img_Drop_Stage", o);
+        Assert.Contains("S2inv0: empty -> s2top_1", o);
+        Assert.Contains("lbPrice2: 1,501 -> 1,651", o);
+        Assert.Contains("s2gold: 89998499", o);                       // the first top free, the second 1,501
+        Assert.Contains("go_S2inv2: on the field: s2top_3", o);      // a quick tap throws
+        Assert.Contains("pfDropEffect(Clone): shown", o);
+        Assert.Contains("lbLv: 25 -> 26", o);                          // merge: 790 + 2 x 8 exp
+        Assert.Contains("S2inv6: s2top_8 -> s2top_9", o);
+        Assert.Contains("lbNewLv: LV. 9", o);                          // queued behind the level-up panel
+        Assert.Contains("S2inv3: s2top_4 -> s2top_5", o);              // swap
+        Assert.Contains("lbSellGold: 2,625", o);
+        Assert.Contains("S2inv8: s2top_3 -> s2top_3 locked", o);
+        Assert.Contains("S2inv5: s2top_-1 locked wrapped -> s2top_", o);  // the new top's gift box opens
+        Assert.Contains("[Audio] event_die", o);
+        Assert.Contains("S2inv7: empty -> s2top_-1 locked wrapped", o);   // the periodic gift
+        Assert.Equal("1", play.Pref("S2inv8lock"));
+        Assert.Equal("9", play.Pref("s2nt"));
+        var screen = Play.Screen(o);
+        Assert.Equal("30", screen["lbLv"]);                            // back on stage one
+        Assert.Equal("top_3", screen["inven0"]);
+
+        // Away 100 minutes: stage one's comeback first, then the drop stage's on arrival, with a gift a free slot.
+        using var away = Player(1, ("S2inv0", 0), ("S2inv1", 0), ("time", Binary(DateTime.Now.AddMinutes(-100))));
+        o = away.Run(new[] { "tap Title", "wait 1", "call Cs_Main.BtnComeback" }.Concat(ToDropStage.Skip(2)).Concat(new[] { "call Cs_Main.BtnComeback" }).ToArray());
+        Assert.Contains("lbComebackGold: 19.53 M", o);                 // 25^5 x 100 x 0.02
+        Assert.Contains("lbComebackGift: 2", o);
+        Assert.Contains("S2inv1: s2top_-1 locked wrapped", o);
+        Assert.Contains("lbGold: 90 M -> 109.53 M", o);
+    }
+
+    [Fact]
+    public void DungeonPanelNeedsTheFifteenthTopShowsTheStrongestAndTakesATicketOrBells()
+    {
+        using var early = Player(1, ("nt", 14));
+        Assert.DoesNotContain("goPnDungeon: open", early.Run("tap Title", "call Cs_Dungeon.BtnPanel_Dungeon"));
+
+        using var play = Player(1, ("di", 2), ("dgticket", 1), ("sysString", Binary(DateTime.Now)));
+        var o = play.Run("tap Title", "call Cs_Dungeon.BtnPanel_Dungeon", "wait 0.3",
+            "show dgTop0", "show dgTop6", "show dgTop7", "show goTicket1",
+            "call Cs_Dungeon.Enter_Dungeon_Bell", "wait 0.5", "call Cs_Ad.Btn_IncreseSlot", "show dgTop7",
+            "call Cs_Dungeon.Enter_Dungeon", "wait 0.5", "show");
+        Assert.Contains("goPnDungeon: open", o);
+        Assert.Contains("dgTop0: shown, at (-240, 150, 0), sprite top_14 ", o);
+        Assert.Contains("dgTop6: shown, at (80, -10, 0), sprite top_8 ", o);
+        Assert.Contains("dgTop7: shown, at (240, -10, 0), sprite null disabled", o);
+        Assert.Contains("sprite ticket fill 1 alpha 1 greyed", o);     // one ticket left
+        Assert.Contains("lbMessage: Not enough Golden bell!", o);
+        Assert.Contains("dgTop7: shown, at (240, -10, 0), sprite top_7 ", o);  // the ad opens the 8th slot
+        var screen = Play.Screen(o);
+        Assert.Equal("Dungeon", screen["scene"]);
+        Assert.Equal("top_7", screen["DGinv7"]);
+        Assert.Equal("0", play.Pref("dgticket"));
+
+        play.Seed(("di", 10));
+        o = play.Run("tap Title", "call Cs_Dungeon.BtnPanel_Dungeon", "call Cs_Dungeon.Enter_Dungeon", "call Cs_Dungeon.Enter_Dungeon_Bell", "wait 0.5", "show");
+        Assert.Contains("lbMessage: Not enough ticket!", o);
+        Assert.Equal("Dungeon", Play.Screen(o)["scene"]);
+        Assert.Equal("7", play.Pref("di"));
+        Assert.Equal("0", play.Pref("dgticket"));
+    }
+
+    [Fact]
+    public void DungeonRunTutorialBossesBuffsClockAndGoldBackInMain()
+    {
+        // Seed 3 fixes where the bosses land; eight volleys dropped onto the boss beat the first one.
+        using var play = Player(3);
+        var cmds = new List<string> { "tap Title", "call Cs_Dungeon.BtnPanel_Dungeon", "call Cs_Dungeon.Enter_Dungeon", "wait 0.5",
+            "call DG_Main.Btn_Buff_Power", "call DG_Main.Tuto2", "call DG_Main.Btn_Buff_Gold", "call DG_Main.Tuto4", "call DG_Main.Tuto5",
+            "wait 10", "call DG_Main.TTS", "wait 0.5",
+            "call DG_Main.Btn_Buff_Power", "call DG_Main.Btn_Buff_Power", "call DG_Main.Btn_Buff_Gold" };
+        for (int v = 0; v < 8; v++)
+        {
+            // The first volley throws five: the fifth hit's combo attack throws the other two.
+            cmds.AddRange(Enumerable.Range(0, v == 0 ? 5 : 7).Select(i => "drag DGinv" + i + " pfBoss(Clone)"));
+            cmds.Add("wait 3.5");
+        }
+        cmds.AddRange(new[] { "show Boss_Face", "wait 60", "show", "call DG_Main.Quit_DG", "wait 0.5" });
+        var o = play.Run(cmds.ToArray());
+        Assert.Contains("goTuto1: open", o);
+        Assert.Contains("goTuto5: open", o);
+        Assert.Contains("goPnTTS: open", o);
+        Assert.Equal("1", play.Pref("dungeon"));
+        Assert.Contains("lbTime: 59", o);
+        Assert.Contains("lbDia: 100 -> 95", o);                        // the tutorial's buffs were free
+        Assert.Contains("lbMessage: Already using skill!", o);
+        Assert.Contains("lbDia: 95 -> 90", o);
+        Assert.Contains("efDamage(Clone): 28", o);                     // a level-14 top, power doubled
+        Assert.Contains("lbGold: 0 -> 3.24 M", o);                     // 30^4 x 2 a hit, gold doubled
+        var firstVolley = o.Substring(0, o.IndexOf("> drag DGinv5"));
+        Assert.Contains("lbCombo: 4 COMBO -> 5 COMBO", firstVolley);
+        Assert.Contains("DGinv6: top_8 -> top_8 running", firstVolley);
+        Assert.Contains("sprite Boss_Top_2", o);
+        Assert.Contains("goPnResult: open", o);
+        Assert.Contains("scene: Dungeon -> Main", o);
+        Assert.Equal("0", Play.Screen(o)["lbTime"]);
+        Assert.Equal("90", play.Pref("di"));
+        Assert.True(long.Parse(play.Pref("gold")) > 500000000);        // the run's gold paid in
+    }
+
+    [Fact]
+    public void BackKeyClosesPopupsOrOpensQuitAndQuitSavesTheTimeAfterAReset()
+    {
+        using var play = Player();
+        var o = play.Run("tap Title", "wait 1", "key escape", "wait 1", "key escape", "call Cs_Shop.BtnPanel_Shop", "wait 1",
+            "key escape", "wait 0.5", "show", "call Cs_Main.Reset", "pref lv", "pref time");
+        Assert.Contains("> key escape\n  goPnQuit: open", o);
+        Assert.Contains("> key escape\n  goPnQuit: (gone)", o);
+        Assert.Contains("goPnShop: (gone)", o);
+        Assert.False(Play.Screen(o).ContainsKey("goPnShop"));
+        Assert.Contains("lv: (none)", o);
+        Assert.Contains("time: (none)", o);
+        Assert.Null(play.Pref("lv"));
+        Assert.NotNull(play.Pref("time"));                             // written by the quit
+    }
+
+    [Fact]
+    public void DungeonTicketsGoBackToTwoOnANewDateAndStayOnTheSameDay()
+    {
+        // Saved a second before midnight: a new day by the date, though less than 24 hours ago.
+        using var play = Player(1, ("dgticket", 1), ("sysString", Binary(DateTime.Today.AddSeconds(-1))));
+        var o = play.Run("tap Title", "call Cs_Dungeon.BtnPanel_Dungeon", "pref dgticket", "show goTicket1");
+        Assert.Contains("dgticket: 2", o);                             // set to two, not one plus two
+        Assert.Contains("goTicket1: shown, at (60, -200, 0), sprite ticket fill 1 alpha 1\n", o);
+
+        play.Seed(("dgticket", 1));
+        o = play.Run("tap Title", "call Cs_Dungeon.BtnPanel_Dungeon", "pref dgticket");
+        Assert.Contains("dgticket: 1", o);                             // the same day keeps what is left
+    }
+}
