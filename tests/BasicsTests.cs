@@ -28,8 +28,11 @@ public class BasicsTests
     [Fact]
     public void InhouseBannerHidesKoreanImageWakesButtonsAfterADelayLinksAndCloses()
     {
-        // LANG is not Korean here (Play.Run does not set it), so the Korean image is hidden. Any press
-        // also reaches Cs_Lobby, which loads Main at once, so the buttons are pressed as onClick does.
+        using var korean = new Play { Lang = "ko_KR.UTF-8" };
+        Assert.Contains("img_ko: shown", korean.Run("show img_ko"));
+
+        // An English system hides the Korean image. Any press also reaches Cs_Lobby, which loads Main
+        // at once, so the buttons are pressed as their onClick does.
         using var play = new Play();
         var output = play.Run("show img_ko", "wait 0.6", "show btnLink", "wait 0.3", "show btnLink",
             "call Cs_Inhouse.onClick_inhouse", "call Cs_Inhouse.onClick_close", "wait 0.1", "show");

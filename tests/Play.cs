@@ -10,6 +10,8 @@ public sealed class Play : IDisposable
 {
     public readonly string Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     readonly int seed;
+    /// <summary>The system language the game reads (Application.systemLanguage comes from LANG).</summary>
+    public string Lang = "en_US.UTF-8";
 
     // The game's network time asks pool.ntp.org; .ci/run points the name at this machine.
     static Play() { NtpResponder.Start(); }
@@ -31,6 +33,7 @@ public sealed class Play : IDisposable
         };
         start.Environment["GAME_DATA"] = Data;
         start.Environment["GAME_SEED"] = seed.ToString();
+        start.Environment["LANG"] = Lang;
         using (var host = Process.Start(start))
         {
             host.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
