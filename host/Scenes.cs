@@ -233,12 +233,7 @@ static class Scenes
 
         // The shops.
         var shop = Add<Cs_Shop>(Go("Cs_Shop", null));
-        var shopParts = ShopPanel(main.goPnShop.transform, 2);
-        shop.goPnShop = main.goPnShop; shop.goPnBlack = black;
-        shop.goFree = shopParts.free; shop.Scroll_View_Top = shopParts.top; shop.Scroll_View_InApp = shopParts.other;
-        shop.PnTop = shopParts.top; shop.PnOther = shopParts.other; shop.Btn_Top = shopParts.tabTop; shop.Btn_Other = shopParts.tabOther;
-        shop.Spr_Top = shopParts.sprites; shop.lbInappPrice = shopParts.prices; shop.lbShopDia = shopParts.dia; shop.lbShopGold = shopParts.gold;
-        shop.Btn_Buy_Top = ShopButtons<Cs_ShopBtn>(shopParts.top.transform).ToArray();
+        ShopPanel<Cs_ShopBtn>(shop, main.goPnShop, black, "top_");
         shop.lbSellGold = Label("lbSellGold", sell.transform, 0, -60);
         shop.lbSellExp = Label("lbSellExp", sell.transform, 0, -120);
         shop.uiSellTop = Sprite("uiSellTop", sell.transform, 0, 60);
@@ -246,12 +241,7 @@ static class Scenes
         shop.goPnFront = Panel(TweenPanel("goPnFront", root));
         shop.uiCheck = Sprite("uiCheck", shop.goPnFront.transform, -150, -250, "check", false);
         var shop2 = Add<DS_Shop>(Go("DS_Shop", null));
-        var shop2Parts = ShopPanel(stage2.goPnShop.transform, 3);
-        shop2.goPnShop = stage2.goPnShop; shop2.goPnBlack = black;
-        shop2.goFree = shop2Parts.free; shop2.Scroll_View_Top = shop2Parts.top; shop2.Scroll_View_InApp = shop2Parts.other;
-        shop2.PnTop = shop2Parts.top; shop2.PnOther = shop2Parts.other; shop2.Btn_Top = shop2Parts.tabTop; shop2.Btn_Other = shop2Parts.tabOther;
-        shop2.Spr_Top = shop2Parts.sprites; shop2.lbInappPrice = shop2Parts.prices; shop2.lbShopDia = shop2Parts.dia; shop2.lbShopGold = shop2Parts.gold;
-        shop2.Btn_Buy_Top = ShopButtons<DS_ShopBtn>(shop2Parts.top.transform).ToArray();
+        ShopPanel<DS_ShopBtn>(shop2, stage2.goPnShop, black, "s2top_");
         shop2.lbSellGold = shop.lbSellGold; shop2.lbSellExp = shop.lbSellExp; shop2.uiSellTop = shop.uiSellTop_S2;
         shop2.goPnFront = shop.goPnFront; shop2.uiCheck = shop.uiCheck;
 
@@ -286,29 +276,10 @@ static class Scenes
         Add<Cs_EventTarget>(Go("Cs_EventTarget", null));
 
         // Auto mode, one a stage.
-        var auto = Add<Cs_Auto>(Go("Cs_Auto", null));
-        auto.goBtnAuto = Button("Btn_Auto", s1, -280, 520, 100, 80);
-        auto.lbAuto = Label("lbAuto", auto.goBtnAuto.transform, 0, -50);
-        auto.uiAutoGauge = Sprite("uiAutoGauge", auto.goBtnAuto.transform, 0, 0, "auto_gauge");
-        auto.uiAutoGauge.fillAmount = 0;
-        auto.ptTimer = Particles("ptTimer", auto.goBtnAuto.transform);
-        auto.pfAuto = fly1;
-        auto.pnBlack = black;
-        auto.goBtnAdAuto = Go("goBtnAdAuto", main.goPnAuto.transform, 0, -100);
-        auto.lbAutoPanel = Label("lbAutoPanel", main.goPnAuto.transform, 0, 100, "00:00");
-        auto.lbDia_Auto = Label("lbDia_Auto", main.goPnAuto.transform, 0, 200);
+        AutoParts(Add<Cs_Auto>(Go("Cs_Auto", null)), s1, 520, main.goPnAuto, "", fly1, black);
         var auto2 = Add<DS_Auto>(Go("DS_Auto", null));
-        auto2.goBtnAuto = Button("Btn_Auto2", s2, -280, 540, 100, 80);
-        auto2.lbAuto = Label("lbAuto2", auto2.goBtnAuto.transform, 0, -50);
-        auto2.uiAutoGauge = Sprite("uiAutoGauge2", auto2.goBtnAuto.transform, 0, 0, "auto_gauge");
-        auto2.uiAutoGauge.fillAmount = 0;
-        auto2.ptTimer = Particles("ptTimer2", auto2.goBtnAuto.transform);
-        auto2.pfAuto = fly2;
-        auto2.pnBlack = black;
-        auto2.goBtnAdAuto = Go("goBtnAdAuto2", stage2.goPnAuto.transform, -100, -100);
+        AutoParts(auto2, s2, 540, stage2.goPnAuto, "2", fly2, black);
         auto2.goBtnDiaAuto = Go("goBtnDiaAuto2", stage2.goPnAuto.transform, 100, -100);
-        auto2.lbAutoPanel = Label("lbAutoPanel2", stage2.goPnAuto.transform, 0, 100, "00:00");
-        auto2.lbDia_Auto = Label("lbDia_Auto2", stage2.goPnAuto.transform, 0, 200);
 
         Warning(root);
 
@@ -416,28 +387,51 @@ static class Scenes
         return go;
     }
 
-    class Shop { public GameObject top, other, free; public UISprite tabTop, tabOther; public UISprite[] sprites; public UILabel[] prices; public UILabel dia, gold; }
-
-    /// <summary>The shop's two tabs: the tops (a sprite per level found) and the diamond packs with store prices.</summary>
-    static Shop ShopPanel(Transform panel, int stage)
+    /// <summary>A shop's panel with its two tabs: the tops (a sprite per level found, a button per level)
+    /// and the diamond packs with their store prices.</summary>
+    static void ShopPanel<TButton>(MonoBehaviour shop, GameObject panel, GameObject black, string topSprite) where TButton : MonoBehaviour, new()
     {
-        var s = new Shop();
-        s.tabTop = Sprite("Btn_Top", panel, -150, 560, "tab_top");
-        s.tabOther = Sprite("Btn_Other", panel, 150, 560, "tab_bell", false);
-        s.dia = Label("lbShopDia", panel, 250, 500);
-        s.gold = Pulse(Label("lbShopGold", panel, -250, 500));
-        s.top = Go("PnTop", panel);
-        s.other = Go("PnOther", panel, 0, 0, false);
-        s.free = Go("goFree", panel, 0, 450, false);
-        Label("lbFree", s.free.transform, 0, 0, "FREE top!");
-        s.sprites = Enumerable.Range(0, 30).Select(i =>
+        void Set(string field, object value) { shop.GetType().GetField(field).SetValue(shop, value); }
+        var t = panel.transform;
+        Set("goPnShop", panel);
+        Set("goPnBlack", black);
+        Set("Btn_Top", Sprite("Btn_Top", t, -150, 560, "tab_top"));
+        Set("Btn_Other", Sprite("Btn_Other", t, 150, 560, "tab_bell", false));
+        Set("lbShopDia", Label("lbShopDia", t, 250, 500));
+        Set("lbShopGold", Pulse(Label("lbShopGold", t, -250, 500)));
+        var top = Go("PnTop", t);
+        var other = Go("PnOther", t, 0, 0, false);
+        Set("PnTop", top); Set("Scroll_View_Top", top);
+        Set("PnOther", other); Set("Scroll_View_InApp", other);
+        var free = Go("goFree", t, 0, 450, false);
+        Label("lbFree", free.transform, 0, 0, "FREE top!");
+        Set("goFree", free);
+        Set("Spr_Top", Enumerable.Range(0, 30).Select(i =>
         {
-            var sp = Sprite("Spr_Top" + (i + 1), s.top.transform, -300 + i % 10 * 66, 470 - i / 10 * 50, (stage == 3 ? "s2top_" : "top_") + (i + 1));
+            var sp = Sprite("Spr_Top" + (i + 1), top.transform, -300 + i % 10 * 66, 470 - i / 10 * 50, topSprite + (i + 1));
             sp.color = new Color(0, 0, 0, 1);
             return sp;
-        }).ToArray();
-        s.prices = Enumerable.Range(0, 9).Select(i => Label("lbInappPrice" + i, s.other.transform, -200 + i % 3 * 200, 300 - i / 3 * 200)).ToArray();
-        return s;
+        }).ToArray());
+        Set("lbInappPrice", Enumerable.Range(0, 9).Select(i => Label("lbInappPrice" + i, other.transform, -200 + i % 3 * 200, 300 - i / 3 * 200)).ToArray());
+        Set("Btn_Buy_Top", ShopButtons<TButton>(top.transform).ToArray());
+    }
+
+    /// <summary>A stage's auto mode: the button with its timer, gauge and particles, and its panel's parts.</summary>
+    static void AutoParts(MonoBehaviour auto, Transform stage, float y, GameObject panel, string suffix, GameObject fly, GameObject black)
+    {
+        void Set(string field, object value) { auto.GetType().GetField(field).SetValue(auto, value); }
+        var button = Button("Btn_Auto" + suffix, stage, -280, y, 100, 80);
+        Set("goBtnAuto", button);
+        Set("lbAuto", Label("lbAuto" + suffix, button.transform, 0, -50));
+        var gauge = Sprite("uiAutoGauge" + suffix, button.transform, 0, 0, "auto_gauge");
+        gauge.fillAmount = 0;
+        Set("uiAutoGauge", gauge);
+        Set("ptTimer", Particles("ptTimer" + suffix, button.transform));
+        Set("pfAuto", fly);
+        Set("pnBlack", black);
+        Set("goBtnAdAuto", Go("goBtnAdAuto" + suffix, panel.transform, -100, -100));
+        Set("lbAutoPanel", Label("lbAutoPanel" + suffix, panel.transform, 0, 100, "00:00"));
+        Set("lbDia_Auto", Label("lbDia_Auto" + suffix, panel.transform, 0, 200));
     }
 
     /// <summary>One button a level, named Btn_Buy_Top_ and the level (read from the 13th character on).</summary>
