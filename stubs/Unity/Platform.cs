@@ -10,10 +10,10 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer }
-    public enum SystemLanguage { English, Korean, Japanese, ChineseSimplified, Unknown }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum KeyCode { None, Escape }
+    public enum RuntimePlatform { Android }
+    public enum SystemLanguage { English, Korean }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum KeyCode { Escape }
 
     public static class Application
     {
@@ -29,10 +29,7 @@ namespace UnityEngine
             get
             {
                 string lang = Environment.GetEnvironmentVariable("LANG") ?? "";
-                if (lang.StartsWith("ko")) return SystemLanguage.Korean;
-                if (lang.StartsWith("ja")) return SystemLanguage.Japanese;
-                if (lang.StartsWith("zh")) return SystemLanguage.ChineseSimplified;
-                return SystemLanguage.English;
+                return lang.StartsWith("ko") ? SystemLanguage.Korean : SystemLanguage.English;
             }
         }
 
