@@ -7,13 +7,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-    public enum SavedGameRequestStatus { Success, AuthenticationError, BadInputError, InternalError }
+    public enum SavedGameRequestStatus { Success, AuthenticationError }
 
     public enum SelectUIStatus { SavedGameSelected, UserClosedUI, AuthenticationError }
 
@@ -63,8 +62,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
     public class SavedGameClient
     {
-        // The names the service accepts; they also keep every slot inside its folder.
-        static readonly Regex ValidName = new Regex("^[a-zA-Z0-9._~-]{1,100}$");
         readonly ILocalUser user;
 
         internal SavedGameClient(ILocalUser user) { this.user = user; }
@@ -77,12 +74,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
             ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             if (!user.authenticated) { Fail("open", callback); return; }
-            if (filename == null || !ValidName.IsMatch(filename))
-            {
-                Debug.Log("[GPGS] saved game name '" + filename + "' refused");
-                callback(SavedGameRequestStatus.BadInputError, null);
-                return;
-            }
             var slot = new SlotMetadata { Filename = filename, Description = string.Empty };
             string meta = PathOf(filename, ".meta");
             if (File.Exists(meta))
@@ -122,27 +113,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             if (!user.authenticated) { Fail("commit", callback); return; }
-            var slot = metadata as SlotMetadata;
-            if (slot == null || !ValidName.IsMatch(slot.Filename ?? string.Empty) || updatedBinaryData == null)
-            {
-                Debug.Log("[GPGS] commit refused: the slot was not opened or there is no data");
-                callback(SavedGameRequestStatus.BadInputError, metadata);
-                return;
-            }
-            try
-            {
-                Directory.CreateDirectory(Folder);
-                updateForMetadata.ApplyTo(slot, PathOf(slot.Filename, ".png"));
-                File.WriteAllBytes(PathOf(slot.Filename, ".data"), updatedBinaryData);
-                File.WriteAllLines(PathOf(slot.Filename, ".meta"),
-                    new[] { slot.Description.Replace('\n', ' '), slot.TotalTimePlayed.Ticks.ToString() });
-            }
-            catch (IOException e)
-            {
-                Debug.Log("[GPGS] commit of " + slot + " failed: " + e.Message);
-                callback(SavedGameRequestStatus.InternalError, slot);
-                return;
-            }
+            var slot = (SlotMetadata)metadata;
+            Directory.CreateDirectory(Folder);
+            updateForMetadata.ApplyTo(slot, PathOf(slot.Filename, ".png"));
+            File.WriteAllBytes(PathOf(slot.Filename, ".data"), updatedBinaryData);
+            File.WriteAllLines(PathOf(slot.Filename, ".meta"),
+                new[] { slot.Description.Replace('\n', ' '), slot.TotalTimePlayed.Ticks.ToString() });
             Debug.Log("[GPGS] wrote " + slot + ": " + updatedBinaryData.Length + " bytes, \"" + slot.Description + "\"");
             callback(SavedGameRequestStatus.Success, slot);
         }
@@ -154,12 +130,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
             {
                 Debug.Log("[GPGS] not signed in: read refused");
                 completedCallback(SavedGameRequestStatus.AuthenticationError, null);
-                return;
-            }
-            if (metadata == null || !ValidName.IsMatch(metadata.Filename ?? string.Empty))
-            {
-                Debug.Log("[GPGS] read refused: the slot was not opened");
-                completedCallback(SavedGameRequestStatus.BadInputError, null);
                 return;
             }
             string path = PathOf(metadata.Filename, ".data");
