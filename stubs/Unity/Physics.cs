@@ -24,9 +24,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public static class Physics
@@ -51,7 +49,7 @@ namespace UnityEngine
                         if (d < 0 || d > maxDistance) continue;
                         if (found && d > hitInfo.distance) continue;
                         found = true;
-                        hitInfo = new RaycastHit { collider = box, distance = d, point = new Vector3(ray.origin.x, ray.origin.y, ray.origin.z + d) };
+                        hitInfo = new RaycastHit { collider = box, distance = d };
                     }
             return found;
         }
