@@ -286,9 +286,9 @@ public class Cs_Login : MonoBehaviour
 	public string SaveDataForCloud()
 	{
 		int intVersion = 0;
-		// Version text such as 1.99.1 becomes 19901; if the text is not numeric the value saved is
+		// Version text such as 1.99.01 becomes 19901; if the text is not numeric the value saved is
 		// 0.
-		int.TryParse(Cs_Main.VersionDigits(Application.version), out intVersion );
+		int.TryParse(Application.version.Replace(".", string.Empty), out intVersion );
 
 		// Each default here must match the default the game itself uses for that key, since a
 		// missing key is saved as this default and later restored as if it were real.
@@ -499,7 +499,7 @@ public class Cs_Login : MonoBehaviour
 		// 167 (indexes 0 to 166).
 		strList = strResData.Split (':');//parameters
 		int int_version = 0;
-		// The first field is the saver's app version as a whole number, as written by
+		// The first field is the saver's app version with dots removed, as written by
 		// SaveDataForCloud; a non-numeric field leaves int_version at 0, which still passes the
 		// check below, so stage one is restored.
 		int.TryParse (strList [0], out int_version);
@@ -509,7 +509,7 @@ public class Cs_Login : MonoBehaviour
 		// int.TryParse resets the out value to 0 on failure, so an unparsable version caps the
 		// cloud version at 0.
 		int intVersion = 999999;
-		int.TryParse(Cs_Main.VersionDigits(Application.version), out intVersion );
+		int.TryParse(Application.version.Replace(".", string.Empty), out intVersion );
 		
 		// A save written by a newer build is treated as if written by this build, so fields this
 		// build does not know are never read.

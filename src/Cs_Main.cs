@@ -194,10 +194,10 @@ public class Cs_Main : MonoBehaviour
 
         stVersionCode = PlayerPrefs.GetString("vc", "1.00.00");
 
-        // The version string becomes a whole number, each part after the first in two digits, so
-        // "1.00.00" becomes 10000 and "1.99.1" 19901. Each block like this one migrates saves from
-        // builds at or below that number.
-        if (int.Parse(VersionDigits(Application.version)) <= 13101)
+        // The version string has its dots removed and is compared as a whole number, so "1.00.00"
+        // becomes 10000. Each block like this one migrates saves from builds at or below that
+        // number.
+        if (int.Parse(Application.version.Replace(".", string.Empty)) <= 13101)
         {
             // Older saves kept gold as an int under "gd". It is copied to the string key "gold"
             // because PlayerPrefs cannot hold a long.
@@ -212,7 +212,7 @@ public class Cs_Main : MonoBehaviour
             PlayerPrefs.SetString("gold", inGold.ToString());
         }
 
-        if(int.Parse(VersionDigits(Application.version)) <= 14001)
+        if(int.Parse(Application.version.Replace(".", string.Empty)) <= 14001)
         {
             if(inInven >= 15)
             {
@@ -220,7 +220,7 @@ public class Cs_Main : MonoBehaviour
             }
         }
 
-        if(int.Parse(VersionDigits(Application.version)) <= 14601)
+        if(int.Parse(Application.version.Replace(".", string.Empty)) <= 14601)
         {
             if(inLv >= 40)
             {
@@ -273,7 +273,7 @@ public class Cs_Main : MonoBehaviour
         // Read back right after being written, so this always equals Application.version.
         stVersionCode = PlayerPrefs.GetString("vc", "1.00.00");
 
-        if (int.Parse(VersionDigits(Application.version)) >= 14601)
+        if (int.Parse(Application.version.Replace(".", string.Empty)) >= 14601)
         {
             // Saves capped at 15 slots are raised to the count their level would earn, up to 20 at
             // level 75.
@@ -362,21 +362,6 @@ public class Cs_Main : MonoBehaviour
         lbExp.text = inExpNow + " / " + inExpMax;
         goExp.GetComponent<UISprite>().fillAmount = (float)inExpNow / (float)inExpMax;
 
-    }
-
-    /// <summary>
-    /// The digits of a version with every part after the first padded to two: "1.99.1" gives
-    /// "19901", so versions compare as whole numbers.
-    /// </summary>
-    public static string VersionDigits(string version)
-    {
-        string[] parts = version.Split('.');
-        string digits = parts[0];
-        for (int i = 1; i < parts.Length; i++)
-        {
-            digits += parts[i].PadLeft(2, '0');
-        }
-        return digits;
     }
 
     void Start()

@@ -8,7 +8,7 @@ public class BasicsTests
     static Play Returning(int seed, params (string, object)[] prefs)
     {
         var play = new Play(seed);
-        play.Seed(("active_notice", "1.99.1"), ("date", "991231"), ("inven0", 1));
+        play.Seed(("active_notice", "1.99.01"), ("date", "991231"), ("inven0", 1));
         play.Seed(prefs);
         return play;
     }
@@ -59,19 +59,21 @@ public class BasicsTests
         Assert.Equal("2,000", screen["lbGold"]);
         Assert.Equal("0 / 1", screen["lbExp"]);
         Assert.Equal("GET TOP!", screen["lbPrice"]);
-        Assert.Equal("1.99.1", first.Pref("active_notice"));
+        Assert.Equal("1.99.01", first.Pref("active_notice"));
 
-        // An older notice marks an update; 15 slots at level 30 grow to 16 (the 1.46.1 migration).
-        using var back = Returning(1, ("active_notice", "1.98.0"), ("lv", 30), ("iv", 15), ("nt", 10), ("inven14", 9));
+        // An older notice marks an update; gold and field are kept, 15 slots at level 45 grow to 17
+        // (only the migration from 1.46.01 on runs).
+        using var back = Returning(1, ("active_notice", "1.98.0"), ("lv", 45), ("iv", 15), ("fd", 4), ("gold", "123456"), ("nt", 10), ("inven14", 9));
         output = back.Run("tap Title", "show");
         screen = Play.Screen(output);
         Assert.Contains("achievement ACHIEVEMENT_ID_LEVEL_10 100%", output);
         Assert.Contains("achievement ACHIEVEMENT_ID_NEW_TOP_10 100%", output);
-        Assert.Contains("[Firebase] event version_update svalue=1.99.1", output);
+        Assert.Contains("[Firebase] event version_update svalue=1.99.01", output);
         Assert.Equal("open", screen["goPnDataInfo"]);
         Assert.Equal("top_9", screen["inven14"]);
-        Assert.Equal("empty", screen["inven15"]);
-        Assert.Equal("16", back.Pref("iv"));
+        Assert.Equal("empty", screen["inven16"]);
+        Assert.Equal("123,456", screen["lbGold"]);
+        Assert.Equal(("17", "4"), (back.Pref("iv"), back.Pref("fd")));
     }
 
     [Fact]

@@ -14,7 +14,7 @@ public class ProgressTests
     {
         var play = new Play(seed);
         var p = new List<(string, object)> { ("lv", 5), ("xp", 0), ("iv", 8), ("fd", 4), ("gt", 2), ("nt", 4), ("di", 10), ("by", 5),
-            ("active_notice", "1.99.1"), ("vc", "1.99.1"), ("gold", "10000"), ("date", "991231") };
+            ("active_notice", "1.99.01"), ("vc", "1.99.01"), ("gold", "10000"), ("date", "991231") };
         for (int i = 0; i < 20; i++) p.Add(("inven" + i, i < 3 ? i + 1 : 0));
         play.Seed(p.ToArray());
         play.Seed(prefs);

@@ -12,7 +12,7 @@ public class ServicesTests
     {
         var p = new Play();
         p.Seed(("lv", 30), ("nt", 16), ("iv", 15), ("gt", 5), ("di", 100), ("gold", "500000000"),
-            ("active_notice", "1.99.1"), ("s2lv", 25), ("s2iv", 10), ("s2nt", 8), ("s2gold", "90000000"), ("s2tuto", 1),
+            ("active_notice", "1.99.01"), ("s2lv", 25), ("s2iv", 10), ("s2nt", 8), ("s2gold", "90000000"), ("s2tuto", 1),
             ("inven0", 3), ("inven1", 4), ("inven2", 5), ("inven3", 6), ("S2inv0", 1), ("S2inv1", 2), ("S2inv2", 3), ("S2inv3", 4));
         if (!frontOffer) p.Seed(("date", "991231"));
         return p;
@@ -112,7 +112,7 @@ public class ServicesTests
     {
         using var p = new Play(3);  // seed 3: the first interstitial falls on the 33rd launch
         p.Seed(("lv", 3), ("nt", 4), ("iv", 5), ("gold", "2000"), ("inven0", 4), ("inven1", 4), ("inven2", 2),
-            ("active_notice", "1.99.1"), ("date", "991231"), ("time", DateTime.Now.AddMinutes(-60.5).ToBinary().ToString()));
+            ("active_notice", "1.99.01"), ("date", "991231"), ("time", DateTime.Now.AddMinutes(-60.5).ToBinary().ToString()));
         var launches = Enumerable.Range(0, 50).SelectMany(i => new[] { "drag inven2 Field", "tap inven2", "wait 0.5" });
         var o = p.Run(new[] { "tap Title", "call Cs_Ad.Btn_Comeback" }.Concat(launches)
             .Concat(new[] { "drag inven1 inven0", "wait 4.9", "wait 0.2" }).ToArray());
@@ -131,6 +131,7 @@ public class ServicesTests
     {
         using var p = Player();
         p.Run("tap Title", "wait 2", "call Cs_Login.Btn_Cloud_Save", "call Cs_Login._Test_SaveToCloud", "wait 1");
+        Assert.StartsWith("19901:", File.ReadAllText(Path.Combine(p.Data, "savedgames", "save_data.data")));
         p.Seed(("lv", 2), ("di", 7), ("inven0", 0), ("s2lv", 3), ("s2gold", "5"), ("S2inv0", 0), ("s2nt", 2));
         p.Run("tap Title", "wait 2", "call Cs_Login._Test_LoadFromCloud", "wait 1");
         Assert.Equal(new[] { "30", "100", "3", "25", "90000000", "1", "8" },

@@ -12,7 +12,7 @@ public class StagesTests
     {
         var play = new Play(seed);
         var prefs = new List<(string, object)> { ("lv", 30), ("iv", 15), ("fd", 4), ("gt", 5), ("nt", 16), ("di", 100), ("by", 10),
-            ("active_notice", "1.99.1"), ("vc", "1.99.1"), ("gold", "500000000"), ("date", "991231"),
+            ("active_notice", "1.99.01"), ("vc", "1.99.01"), ("gold", "500000000"), ("date", "991231"),
             ("s2lv", 25), ("s2iv", 10), ("s2nt", 8), ("s2gold", "90000000"), ("s2tuto", 1) };
         for (int i = 0; i < 20; i++) prefs.Add(("inven" + i, i < 15 ? i % 12 + 3 : 0));
         for (int i = 0; i < 15; i++) prefs.Add(("S2inv" + i, i < 10 ? i % 6 + 1 : 0));

@@ -17,7 +17,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string version { get { return "1.99.1"; } }
+        public static string version { get { return "1.99.01"; } }
         public static string identifier { get { return "com.brivevik.mergetops"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
