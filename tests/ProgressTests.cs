@@ -55,13 +55,19 @@ public class ProgressTests
     [Fact]
     public void LongPressLocksATopAndAnotherUnlocksIt()
     {
-        using var play = Player(1);
-        Assert.Contains("inven0: top_1 -> top_1 locked", play.Run("tap Title", "hold inven0 1.5"));
-        Assert.Equal("1", play.Pref("inven0lock"));
-        var output = play.Run("tap Title", "hold inven0 1.5", "show");
-        Assert.Contains("inven0: top_1 locked\n", output);
-        Assert.Equal("top_1", Play.Screen(output)["inven0"]);
-        Assert.Equal("0", play.Pref("inven0lock"));
+        // A long press sends no click: a wrapped gift stays wrapped; locking a running top calls it
+        // back once, as OnTooltip itself does.
+        using var play = Player(1, ("inven3", -1), ("inven3lock", 1));
+        var output = play.Run("tap Title", "hold inven3 1.2", "drag inven2 Field", "wait 2", "hold inven2 1.2", "wait 1", "show");
+        Assert.Contains("inven2: top_3 running -> top_3 locked running", output);
+        Assert.Single(Regex.Matches(output, "go_inven2: \\(gone\\)"));
+        Assert.Equal(("top_3 locked", "top_-1 locked wrapped"), (Play.Screen(output)["inven2"], Play.Screen(output)["inven3"]));
+        Assert.Equal("1", play.Pref("inven2lock"));
+        // The lock is kept; a locked top still launches, and unlocking it leaves it on the field.
+        output = play.Run("tap Title", "drag inven2 Field", "wait 2", "hold inven2 1.2", "wait 1", "show");
+        Assert.Contains("inven2: top_3 locked running -> top_3 running", output);
+        Assert.Equal("top_3 running", Play.Screen(output)["inven2"]);
+        Assert.Equal("0", play.Pref("inven2lock"));
     }
 
     [Fact]
@@ -95,7 +101,8 @@ public class ProgressTests
     [Fact]
     public void GoldenTopAndEventCreatureAppearAfterTwentySecondsAndPayPerTap()
     {
-        var taps = new[] { "tap X", "tap X", "tap X", "tap X", "tap X" };
+        // A sixth tap, while the collider is off before the object goes, pays nothing.
+        var taps = new[] { "tap X", "tap X", "tap X", "tap X", "tap X", "tap X" };
         // Seed 2 sends a golden top: taps pay 2% of gold, the fifth 10% and the level^4*5 payout.
         using (var play = Player(2))
         {
@@ -105,6 +112,7 @@ public class ProgressTests
             Assert.Contains("pfGolden(Clone): on the field: top_golden", output);
             Assert.Contains("lbGold: 10,000 -> 10,200", output);
             Assert.Contains("lbGold: 10,824 -> 15,031", output);
+            Assert.Equal("15,031", Play.Screen(output)["lbGold"]);
             Assert.False(Play.Screen(output).ContainsKey("pfGolden(Clone)"));
             Assert.Equal("1", play.Pref("gdt"));
         }

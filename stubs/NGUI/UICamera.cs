@@ -4,7 +4,7 @@
 using UnityEngine;
 
 /// <summary>A press sends OnPress(true) to the object hit; the release sends OnPress(false) to that
-/// object and OnClick if the release is over it too (also after a tooltip); a press held over the
+/// object and OnClick if the release is over it too and no tooltip was sent; a press held over the
 /// same object for tooltipDelay seconds sends OnTooltip(true) once, in the last frame of that second.</summary>
 public class UICamera : MonoBehaviour
 {
@@ -37,7 +37,7 @@ public class UICamera : MonoBehaviour
             var go = pressedObject;
             pressedObject = null;
             go.SendMessage("OnPress", false);
-            if (go != null && Hit(cam) == go) go.SendMessage("OnClick");
+            if (go != null && !tooltipSent && Hit(cam) == go) go.SendMessage("OnClick");
         }
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's physics (not rebuilt): Physics.Raycast onto BoxColliders (the
-// nearest to the camera wins), 2D colliders with OverlapPoint, Rigidbody2D velocity and AddForce
-// moving the body each frame, and OnCollisionEnter2D when two enabled 2D colliders begin to
-// overlap. No collision response: bodies pass through each other.
+// nearest to the camera wins), 2D colliders with OverlapPoint (a disabled one overlaps nothing),
+// Rigidbody2D velocity and AddForce moving the body each frame, and OnCollisionEnter2D when two
+// enabled 2D colliders begin to overlap. No collision response: bodies pass through each other.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -90,7 +90,7 @@ namespace UnityEngine
         public override bool OverlapPoint(Vector2 point)
         {
             var s = transform.lossyScale;
-            if (s.x == 0 || s.y == 0) return false;
+            if (!enabled || s.x == 0 || s.y == 0) return false;
             var c = Centre;
             var p = new Vector2((point.x - c.x) / s.x, (point.y - c.y) / s.y);
             bool inside = false;
@@ -107,7 +107,7 @@ namespace UnityEngine
         public float radius = 50f;
         internal float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); } }
         internal override Vector2 HalfExtents { get { return new Vector2(WorldRadius, WorldRadius); } }
-        public override bool OverlapPoint(Vector2 point) { return (point - Centre).magnitude <= WorldRadius; }
+        public override bool OverlapPoint(Vector2 point) { return enabled && (point - Centre).magnitude <= WorldRadius; }
     }
 
     public class Rigidbody2D : Component
