@@ -390,7 +390,7 @@ public class Cs_Login : MonoBehaviour
 		// stage-one field carries no trailing colon, so the separator is added here.
 		result = result
 			+":"+PlayerPrefs.GetInt("s2lv", 1)+":"
-			+PlayerPrefs.GetString("s2gold", "2000")+":"
+			+PlayerPrefs.GetString("s2gold", "4000")+":"
 			+PlayerPrefs.GetInt("s2xp", 0)+":"
 			+PlayerPrefs.GetInt("s2fd", 3)+":"
 			+PlayerPrefs.GetInt("s2gt", 1)+":"

@@ -416,7 +416,7 @@ public class Cs_Main : MonoBehaviour
                         if (blPopup == true)
                         {
                             goPnLvUp.SetActive(false);
-                            goPnLvUpGrid.SetActive(false);
+                            goPnlist.Clear();
                             goPnNew.SetActive(false);
                             goPnChance.SetActive(false);
                             goPnGift.SetActive(false);

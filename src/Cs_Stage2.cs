@@ -273,7 +273,7 @@ public class Cs_Stage2 : MonoBehaviour {
 		if (blInDropStage && Application.platform == RuntimePlatform.Android && Input.GetKey (KeyCode.Escape) && Time.time - currentTime >= 1f) {
 			if (blPopup) {
 				goPnLvUp.SetActive (false);
-				goPnLvUpGrid.SetActive (false);
+				goPnlist.Clear ();
 				goPnNew.SetActive (false);
 				goPnChance.SetActive (false);
 				goPnGift.SetActive (false);

@@ -196,21 +196,21 @@ public class DS_Top : MonoBehaviour
             // Drop reward = lv^4 * k * spent * combo * auto bonus, with k = 5 only for level 1 and
             // 3 otherwise. For example, level 2 with full power spent, 2 hits and no auto gives 16
             // * 3 * 1 * 1.2 = 57.6, truncated to 57.
-            Cs_Stage2.instance.GoldGain((long)(Mathf.Pow(inTopLv, 4) * 5 * flPower100 * (1 + inCrash * 0.1f) * (Cs_Auto.instance.blAuto ? 1.3 : 1)));
+            Cs_Stage2.instance.GoldGain((long)(Mathf.Pow(inTopLv, 4) * 5 * flPower100 * (1 + inCrash * 0.1f) * (DS_Auto.instance.blAuto ? 1.3 : 1)));
         }
         else {
-            Cs_Stage2.instance.GoldGain((long)(Mathf.Pow(inTopLv, 4) * 3 * flPower100 * (1 + inCrash * 0.1f) * (Cs_Auto.instance.blAuto ? 1.3 : 1)));
+            Cs_Stage2.instance.GoldGain((long)(Mathf.Pow(inTopLv, 4) * 3 * flPower100 * (1 + inCrash * 0.1f) * (DS_Auto.instance.blAuto ? 1.3 : 1)));
         }
         lbDropGold.gameObject.SetActive(true);
         if(inTopLv == 1)
         {
             // The label repeats the exact payout formula above, so any change there must be
             // mirrored here.
-            lbDropGold.text = Cs_Stage2.instance.Gold((long)(Mathf.Pow(inTopLv, 4) * 5 * flPower100 * (1 + inCrash * 0.1f) * (Cs_Auto.instance.blAuto ? 1.3 : 1)));
+            lbDropGold.text = Cs_Stage2.instance.Gold((long)(Mathf.Pow(inTopLv, 4) * 5 * flPower100 * (1 + inCrash * 0.1f) * (DS_Auto.instance.blAuto ? 1.3 : 1)));
         }
         else
         {
-            lbDropGold.text = Cs_Stage2.instance.Gold((long)(Mathf.Pow(inTopLv, 4) * 3 * flPower100 * (1 + inCrash * 0.1f) * (Cs_Auto.instance.blAuto ? 1.3 : 1)));
+            lbDropGold.text = Cs_Stage2.instance.Gold((long)(Mathf.Pow(inTopLv, 4) * 3 * flPower100 * (1 + inCrash * 0.1f) * (DS_Auto.instance.blAuto ? 1.3 : 1)));
         }
         lbDropGold.GetComponent<TweenAlpha>().PlayForward();
         lbDropGold.GetComponent<TweenPosition>().PlayForward();

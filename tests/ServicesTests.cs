@@ -129,6 +129,12 @@ public class ServicesTests
     [Fact]
     public void CloudRecordRestoresBothStagesButOlderThan19901OnlyStageOne()
     {
+        // Stage two's gold never changed is saved as its own default, 4,000.
+        using (var fresh = new Play())
+        {
+            fresh.Run("tap Title", "wait 2", "call Cs_Login.Btn_Cloud_Save", "call Cs_Login._Test_SaveToCloud", "wait 1");
+            Assert.Equal("4000", File.ReadAllText(Path.Combine(fresh.Data, "savedgames", "save_data.data")).Split(':')[87]);
+        }
         using var p = Player();
         p.Run("tap Title", "wait 2", "call Cs_Login.Btn_Cloud_Save", "call Cs_Login._Test_SaveToCloud", "wait 1");
         Assert.StartsWith("19901:", File.ReadAllText(Path.Combine(p.Data, "savedgames", "save_data.data")));

@@ -65,6 +65,12 @@ public class StagesTests
         Assert.Contains("lbComebackGift: 2", o);
         Assert.Contains("S2inv1: s2top_-1 locked wrapped", o);
         Assert.Contains("lbGold: 90 M -> 109.53 M", o);
+
+        // Stage two's own auto gives its bonus: one level-2 top, drained with no hit, pays 16 x 3 x 1.3.
+        using var auto = Player(1, Enumerable.Range(1, 9).Select(i => ("S2inv" + i, (object)0)).Append(("S2inv0", 2)).ToArray());
+        o = auto.Run(ToDropStage.Concat(new[] { "call DS_Auto.BtnPanel_Auto", "wait 0.3", "call Cs_Ad.Btn_Auto_DS",
+            "call DS_Auto.BtnPanel_Auto_Close", "wait 17.5" }).ToArray());
+        Assert.Contains("lbDropGold: 62", o);
     }
 
     [Fact]
@@ -150,6 +156,20 @@ public class StagesTests
         Assert.Contains("time: (none)", o);
         Assert.Null(play.Pref("lv"));
         Assert.NotNull(play.Pref("time"));                             // written by the quit
+
+        // On either stage a level-up queued before a new top: the back key closes both and empties
+        // the queue, so the next pair shows again with the reward grid and buying works after.
+        using var queued = Player(1, ("xp", 2270), ("nt", 14), ("inven0", 14), ("inven1", 14), ("inven2", 15), ("inven3", 0),
+            ("s2xp", 1650), ("S2inv0", 8), ("S2inv1", 8), ("S2inv2", 9), ("S2inv3", 0));
+        var pair = new[] { "wait 1", "key escape", "wait 1", "drag X1 X2", "wait 1", "show goPnLvUpGrid",
+            "call Cs_Main.BtnClose_inList goPnLvUp", "call Cs_Main.BtnClose_inList goPnNew" };
+        o = queued.Run(new[] { "tap Title", "wait 1", "drag inven0 inven1" }.Concat(pair.Select(c => c.Replace("X", "inven")))
+            .Concat(new[] { "call Cs_Main.BtnBuyTop", "call Cs_Stage2.Btn_Move_Drop_Stage", "wait 2.1", "drag S2inv0 S2inv1" })
+            .Concat(pair.Select(c => c.Replace("X", "S2inv"))).Concat(new[] { "call Cs_Stage2.BtnBuyTop", "show" }).ToArray());
+        Assert.Equal(2, o.Split("goPnLvUpGrid: shown").Length - 1);
+        Assert.Contains("inven3: empty -> top_", o);
+        Assert.Contains("S2inv3: empty -> s2top_1", o);
+        Assert.DoesNotContain("goPnLvUp", Play.Screen(o).Keys);
     }
 
     [Fact]
