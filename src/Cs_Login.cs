@@ -44,8 +44,7 @@ public class Cs_Login : MonoBehaviour
 	
 	public System.Action<string> load_callback;
 	/// <summary>
-	/// Keeps the first instance; a later copy destroys its own object, but sign-in still runs from
-	/// this call before the object is gone.
+	/// Keeps the first instance; a later copy destroys its own object and does not sign in.
 	/// </summary>
 	public void Start()
 	{
@@ -56,6 +55,7 @@ public class Cs_Login : MonoBehaviour
 		else if(_instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 
 		LoginGPGS(true);
@@ -154,14 +154,15 @@ public class Cs_Login : MonoBehaviour
 	{
 		if (PlayGamesPlatform.Instance.IsAuthenticated()){
 			Cs_Menu.instance.blGPGSLogin = false;
+			isFineToWork = false;
 			PlayGamesPlatform.Instance.SignOut();
 			setTextLog("LogOut");
 		}
   	}
 
 	/// <summary>
-	/// When not signed in, asks for sign-in and shows the list on success; the unconditional call
-	/// below then also runs.
+	/// When not signed in, asks for sign-in and shows the list on success; otherwise shows it at
+	/// once.
 	/// </summary>
 	public void BtnAchievement(){
 
@@ -180,9 +181,11 @@ public class Cs_Login : MonoBehaviour
 					}
 				});
 		}
-
-		//*** Google Play ***
-		Social.ShowAchievementsUI();
+		else
+		{
+			//*** Google Play ***
+			Social.ShowAchievementsUI();
+		}
 	}
 
 
@@ -208,8 +211,8 @@ public class Cs_Login : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs only while the save dialog is open. save_state is set to 1 before the sign-in check, so
-	/// if the user is not signed in the label keeps showing "Saving" and nothing ends it.
+	/// Runs only while the save dialog is open. Without a finished sign-in the save fails at once
+	/// and the label shows the failure.
 	/// </summary>
 	public void _Test_SaveToCloud(){
 		if(blLoadInfo){
@@ -221,7 +224,11 @@ public class Cs_Login : MonoBehaviour
 
 		// Without a finished sign-in the cloud calls must not run.
 		if(isFineToWork == false)
+		{
+			save_state = -1;
+			strSaveLoadInfo = "Failed to save!!";
 			return;
+		}
 
 		setTextLog ("_Test_SaveToCloud1");
 
@@ -235,8 +242,7 @@ public class Cs_Login : MonoBehaviour
 	}
 
 	/// <summary>
-	/// load_state is set to 1 before the sign-in check, so the loading label keeps running when the
-	/// user is not signed in.
+	/// Without a finished sign-in the load fails at once and the label shows the failure.
 	/// </summary>
 	public void _Test_LoadFromCloud(){
 		if(Application.internetReachability == NetworkReachability.NotReachable) return;
@@ -247,7 +253,11 @@ public class Cs_Login : MonoBehaviour
 		setTextLog ("_Test_LoadFromCloud0");
 
 		if(isFineToWork == false)
+		{
+			load_state = -1;
+			strSaveLoadInfo = "Failed to load!!";
 			return;
+		}
 
 		setTextLog ("_Test_LoadFromCloud1");
 
@@ -723,8 +733,7 @@ public class Cs_Login : MonoBehaviour
 	
 	/// <summary>
 	/// The data is stored in strSaveData before the slot is opened, because SavedGameOpened writes
-	/// it later from that field. Nothing happens when the user is not signed in, so save_state
-	/// stays at 1.
+	/// it later from that field. When the user is not signed in the save fails.
 	/// </summary>
 	public void SaveToCloud(string filename, string _data)
 	{
@@ -759,6 +768,11 @@ public class Cs_Login : MonoBehaviour
 				);
 				setTextLog ("save_ 1 name");
 			}
+		}
+		else
+		{
+			save_state = -1;
+			strSaveLoadInfo = "Failed to save!!";
 		}
 	}
 	
@@ -831,6 +845,7 @@ public class Cs_Login : MonoBehaviour
 
 				Debug.Log("Captured screen: "+captureTexture);
 				byte[] image = captureTexture != null ? captureTexture.EncodeToPNG() : null;
+				Destroy(captureTexture);
 				
 				Debug.Log("Saving to "+game);
 				setTextLog ("save_ 7 1");

@@ -97,14 +97,19 @@ public class ServicesTests
         using var p = Player();
         var o = p.Run("tap Title", "wait 2", "call Cs_Login.Btn_Cloud_Save", "wait 0.3", "call Cs_Login._Test_SaveToCloud", "wait 1.6", "wait 2.5",
             "call Cs_Main.BtnBuyTop", "call Cs_Login.Btn_Cloud_Save", "wait 0.3", "call Cs_Login._Test_LoadFromCloud",
-            "wait 1.6", "show", "wait 2.5", "call Cs_Login.SingOut", "call Cs_Login.Btn_Cloud_Save", "wait 0.3", "call Cs_Login._Test_SaveToCloud", "wait 3");
+            "wait 1.6", "show", "wait 2.5", "call Cs_Login.SingOut", "call Cs_Login.Btn_Cloud_Save", "wait 0.3", "call Cs_Login._Test_SaveToCloud", "wait 1.6",
+            "wait 2.5", "call Cs_Login._Test_LoadFromCloud", "wait 1.6");
         Assert.Contains("lbSaveLoadInfo: Saving.", o);
         Assert.Contains("-> Saved!!", o);
         Assert.Contains("inven4: empty -> top_5", o);
         var s = Play.Screen(o);
         Assert.Equal(("Loaded!!", "empty", "500 M"), (s["lbSaveLoadInfo"], s["inven4"], s["lbGold"]));
         Assert.Equal(1, Count(o, "[GPGS] wrote"));
-        Assert.DoesNotContain("Saved!!", o.Substring(o.IndexOf("SingOut")));  // signed out: "Saving" stays
+        var signedOut = o.Substring(o.IndexOf("SingOut"));  // signed out: both fail at once, no cloud call
+        Assert.DoesNotContain("Saved!!", signedOut);
+        Assert.Contains("lbSaveLoadInfo: Saving. -> Failed to save!!", signedOut);
+        Assert.Contains("lbSaveLoadInfo: Loading. -> Failed to load!!", signedOut);
+        Assert.DoesNotContain("open refused", signedOut);
     }
 
     [Fact]

@@ -286,6 +286,7 @@ namespace UnityEngine
                 DestroyComponent(comp);
                 comp.gameObject.components.Remove(comp);
             }
+            else obj.destroyed = true;
         }
 
         static void DestroyComponent(Component c)
