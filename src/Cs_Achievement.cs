@@ -408,20 +408,22 @@ public class Cs_Achievement : MonoBehaviour {
 	}
 	public void Btn_LeaderboardUI(){
 		// The score is reported before the user check, so it is sent even when the player is not
-		// yet signed in.
+		// yet signed in; a sign-in from here reports it again.
 		Social.ReportScore (Score (), "LEADERBOARD_ID_SCORE", se);
-		// If sign-in succeeds the leaderboard is shown from the callback, and the unconditional
-		// call below shows it as well.
+		// If sign-in succeeds the leaderboard is shown from the callback; a signed-in player sees
+		// it at once.
 		if (!Social.localUser.authenticated) {
 			Social.localUser.Authenticate ((bool success) => {
 				if (success) {
+					Social.ReportScore (Score (), "LEADERBOARD_ID_SCORE", se);
 					Social.ShowLeaderboardUI();
                     FirebaseAnalytics.LogEvent("btn_leaderboard");
                 }
 			});
 
+		} else {
+			Social.ShowLeaderboardUI ();
 		}
-		Social.ShowLeaderboardUI ();
 	}
 	/// <summary>
 	/// Sums the 30 inventory slots plus gold in whole millions: slots of 3 and 5 with 2,500,000
