@@ -100,6 +100,10 @@ public class Cs_Ad : MonoBehaviour
         string adUnitId = string.Empty;
         adUnitId = stId_And_Int;
 
+        if (interstitialAd != null)
+        {
+            interstitialAd.Destroy();
+        }
         interstitialAd = new InterstitialAd(adUnitId);
 
         AdRequest request = new AdRequest.Builder().Build();
@@ -166,6 +170,12 @@ public class Cs_Ad : MonoBehaviour
 
     public void HandleRewardBasedVideoClosed(object sender, System.EventArgs args)
     {
+        // A video closed before its reward drops the pending type, so a later interstitial grants
+        // nothing.
+        if (!ShowReward)
+        {
+            tempType = ads_type.none;
+        }
         RequestRewardviewAd();
     }
 

@@ -76,6 +76,9 @@ namespace GoogleMobileAds.Api
             Debug.Log("[AdMob] interstitial closed");
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
+
+        /// <summary>Releases the ad: it can no longer be shown.</summary>
+        public void Destroy() { loaded = false; }
     }
 
     public class RewardBasedVideoAd
