@@ -53,7 +53,7 @@ public class xNetworkTime : MonoBehaviour
             var ipEndPoint = new IPEndPoint(addresses[0], 123);
             // Tries IPv6 first and retries over IPv4 on any exception. Each attempt can block for
             // up to 4 s.
-            var socket = new Socket(AddressFamily.InterNetworkV6, SocketType.Dgram, ProtocolType.Udp);
+            using var socket = new Socket(AddressFamily.InterNetworkV6, SocketType.Dgram, ProtocolType.Udp);
             socket.ReceiveTimeout = 4000;
             socket.Connect(ipEndPoint);
             socket.Send(ntpData);
@@ -77,7 +77,7 @@ public class xNetworkTime : MonoBehaviour
                 ntpData[0] = 0x1B; // LeapIndicator = 0 (no warning), VersionNum = 3, Mode = 3 (Client Mode)
                 var addresses = Dns.GetHostEntry(ntpServer).AddressList;
                 var ipEndPoint = new IPEndPoint(addresses[0], 123);
-                var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                using var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 socket.ReceiveTimeout = 4000;
                 socket.Connect(ipEndPoint);
                 socket.Send(ntpData);
