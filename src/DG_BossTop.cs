@@ -121,13 +121,14 @@ public class DG_BossTop : MonoBehaviour
         yield return new WaitForSeconds(1.0f);
         Skill_1_Collider.enabled = true;
         // From 60 the radius takes 12 steps of 0.05 s, about 0.6 s, to reach 180, then it goes
-        // back to 60.
+        // back to 60 and the collider is off until the next use.
         while (Skill_1_Collider.radius < 180.0f)
         {
             Skill_1_Collider.radius += 10.0f;
             yield return new WaitForSeconds(0.05f);
         }
         Skill_1_Collider.radius = 60.0f;
+        Skill_1_Collider.enabled = false;
         StartCoroutine("Skill_1_CoolTime");
     }
 

@@ -140,6 +140,12 @@ public class StagesTests
         Assert.Equal("0", Play.Screen(o)["lbTime"]);
         Assert.Equal("90", play.Pref("di"));
         Assert.True(long.Parse(play.Pref("gold")) > 500000000);        // the run's gold paid in
+
+        // The boss's first skill is over within 11 s; its skill collider is off again, so a throw hits once.
+        using var later = Player(3, ("dungeon", 1));
+        o = later.Run("tap Title", "call Cs_Dungeon.BtnPanel_Dungeon", "call Cs_Dungeon.Enter_Dungeon", "wait 0.5",
+            "call DG_Main.TTS", "wait 12", "drag DGinv0 pfBoss(Clone)", "wait 1");
+        Assert.Contains("lbGold: 0 -> 1.62 M", o);                     // one hit of 30^4 x 2
     }
 
     [Fact]
