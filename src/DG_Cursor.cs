@@ -88,6 +88,9 @@ public class DG_Cursor : MonoBehaviour
                             goSlot0.GetComponent<DG_TopSlot>().PickUp();
 
                             v3PrevPos = Input.mousePosition;
+                            // The history starts at the press point, in the units v3Pos is kept in,
+                            // not at the last drag's positions.
+                            v2f = v1f = v3Pos = uiCamera != null ? new Vector3(Mathf.Clamp01(v3PrevPos.x / Screen.width), Mathf.Clamp01(v3PrevPos.y / Screen.height), 0f) : v3PrevPos;
                             blGrab = true;
                         }
                     }
@@ -100,7 +103,8 @@ public class DG_Cursor : MonoBehaviour
         }
         if (Input.GetMouseButton(0))
         {
-            // History shifts by one frame, so v3PrevPos ends three held frames behind v3Pos.
+            // History shifts by one frame, so v3PrevPos ends three held frames behind v3Pos, or
+            // at the press point on a shorter drag.
             if (blGrab && !goSlot0.GetComponent<DG_TopSlot>().blRunning)
             {
                 v3PrevPos = v2f;
