@@ -201,10 +201,10 @@ public class Cs_Cursor : MonoBehaviour
 					}
                     else if (hit.collider.name == "Btn_Sell")
                     {
-                        // Selling is blocked during either tutorial step.
+                        // The top goes back to its slot; selling is blocked during either tutorial step.
+                        goSlot0.GetComponent<Cs_TopSlot>().Cancel();
                         if ((Cs_Main.instance.blTuto0 == false) && (Cs_Main.instance.blTuto1 == false))
                         {
-                            goSlot0.GetComponent<Cs_TopSlot>().Cancel();
                             Cs_Shop.instance.BtnPanel_Sell(goSlot0);
                         }
                     }

@@ -81,8 +81,9 @@ public class BasicsTests
     {
         using var play = new Play();
         var output = play.Run("tap Title", "call Cs_Main.BtnPanel_Close goPnDataInfo", "wait 1.2",
-            "call Cs_Shop.Btn_Close_Front", "wait 0.3", "drag inven0 Field", "call Cs_Main.BtnBuyTop",
+            "call Cs_Shop.Btn_Close_Front", "wait 0.3", "drag inven0 Btn_Sell", "show uiIcon", "drag inven0 Field", "call Cs_Main.BtnBuyTop",
             "drag inven1 inven0", "wait 1", "show");
+        Assert.Contains("uiIcon: shown, at (0, 0, 0), sprite top_1 fill 1 alpha 1", output); // not sold, back in its slot
         Assert.Contains("goPnTuto0: (gone)", output);
         Assert.Contains("goPnTuto1: open", output);
         Assert.Contains("goPnTuto1: (gone)", output);
