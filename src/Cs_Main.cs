@@ -194,10 +194,10 @@ public class Cs_Main : MonoBehaviour
 
         stVersionCode = PlayerPrefs.GetString("vc", "1.00.00");
 
-        // The version string has its dots removed and is compared as a whole number, so "1.00.00"
-        // becomes 10000. Each block like this one migrates saves from builds at or below that
-        // number.
-        if (int.Parse(Application.version.Replace(".", string.Empty)) <= 13101)
+        // The saved version string has its dots removed and is compared as a whole number, so
+        // "1.00.00" (no saved version) becomes 10000. Each block like this one migrates saves from
+        // builds at or below that number.
+        if (int.Parse(stVersionCode.Replace(".", string.Empty)) <= 13101)
         {
             // Older saves kept gold as an int under "gd". It is copied to the string key "gold"
             // because PlayerPrefs cannot hold a long.
@@ -212,7 +212,7 @@ public class Cs_Main : MonoBehaviour
             PlayerPrefs.SetString("gold", inGold.ToString());
         }
 
-        if(int.Parse(Application.version.Replace(".", string.Empty)) <= 14001)
+        if(int.Parse(stVersionCode.Replace(".", string.Empty)) <= 14001)
         {
             if(inInven >= 15)
             {
@@ -220,7 +220,7 @@ public class Cs_Main : MonoBehaviour
             }
         }
 
-        if(int.Parse(Application.version.Replace(".", string.Empty)) <= 14601)
+        if(int.Parse(stVersionCode.Replace(".", string.Empty)) <= 14601)
         {
             if(inLv >= 40)
             {

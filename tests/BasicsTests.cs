@@ -8,7 +8,7 @@ public class BasicsTests
     static Play Returning(int seed, params (string, object)[] prefs)
     {
         var play = new Play(seed);
-        play.Seed(("active_notice", "1.99.01"), ("date", "991231"), ("inven0", 1));
+        play.Seed(("active_notice", "1.99.01"), ("vc", "1.99.01"), ("date", "991231"), ("inven0", 1));
         play.Seed(prefs);
         return play;
     }
@@ -74,6 +74,11 @@ public class BasicsTests
         Assert.Equal("empty", screen["inven16"]);
         Assert.Equal("123,456", screen["lbGold"]);
         Assert.Equal(("17", "4"), (back.Pref("iv"), back.Pref("fd")));
+
+        // A save from 1.30.00 (gold an int under "gd") keeps its gold; at level 45 its field grows to 8.
+        using var old = Returning(1, ("vc", "1.30.00"), ("gd", 50000), ("lv", 45), ("fd", 4));
+        Assert.Equal("50,000", Play.Screen(old.Run("tap Title", "show"))["lbGold"]);
+        Assert.Equal(("50000", "8", "1.99.01"), (old.Pref("gold"), old.Pref("fd"), old.Pref("vc")));
     }
 
     [Fact]

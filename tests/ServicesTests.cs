@@ -12,7 +12,7 @@ public class ServicesTests
     {
         var p = new Play();
         p.Seed(("lv", 30), ("nt", 16), ("iv", 15), ("gt", 5), ("di", 100), ("gold", "500000000"),
-            ("active_notice", "1.99.01"), ("s2lv", 25), ("s2iv", 10), ("s2nt", 8), ("s2gold", "90000000"), ("s2tuto", 1),
+            ("active_notice", "1.99.01"), ("vc", "1.99.01"), ("s2lv", 25), ("s2iv", 10), ("s2nt", 8), ("s2gold", "90000000"), ("s2tuto", 1),
             ("inven0", 3), ("inven1", 4), ("inven2", 5), ("inven3", 6), ("S2inv0", 1), ("S2inv1", 2), ("S2inv2", 3), ("S2inv3", 4));
         if (!frontOffer) p.Seed(("date", "991231"));
         return p;
