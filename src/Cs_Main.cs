@@ -1012,8 +1012,8 @@ public class Cs_Main : MonoBehaviour
 
     /// <summary>
     /// Experience needed per level. For example, level 20 needs 400, level 21 needs 21*28=588,
-    /// level 41 needs 2050, level 61 needs 4392 and level 81 needs 7614. At level 100 the level-99
-    /// value is kept.
+    /// level 41 needs 2050, level 61 needs 4392 and level 81 needs 7614. Level 100 uses the last
+    /// formula too.
     /// </summary>
     void Calc_Exp()
     {
@@ -1033,7 +1033,7 @@ public class Cs_Main : MonoBehaviour
         {
             inExpMax = inLv * (inLv + 11);
         }
-        else if (inLv < 100)
+        else
         {
             inExpMax = inLv * (inLv + 13);
         }

@@ -56,8 +56,8 @@ public class Cs_Top : MonoBehaviour
             inGold = 0;
             inCrash = 0;
             inTopLv = tdData.inTopLv;
-            // Power drains one unit per second, plus 3 per hit. A level 5 top runs 20 s with no
-            // hits.
+            // Power drains one unit per second, plus 3 per hit, down to 0. A level 5 top runs 20 s
+            // with no hits.
             flPowerMax = 15 + inTopLv;
             flPowerNow = flPowerMax;
 
@@ -157,7 +157,7 @@ public class Cs_Top : MonoBehaviour
             float f = 1 - flPowerNow / flPowerMax; // 감속비율(순수 자동용)
             float g = flGolden / 30;// 감속비율(골든 탑용)
 
-            flPowerNow -= 3f; // 힘 소모
+            flPowerNow = Mathf.Clamp(flPowerNow - 3f, 0f, flPowerMax); // 힘 소모
             inCrash++; // 충돌 수
             lbCombo.enabled = true; // 충돌 텍스트 활성화
             // The multiplier grows 0.1 per hit, e.g. 5 hits shows x 1.5.
