@@ -8,7 +8,7 @@ public class BasicsTests
     static Play Returning(int seed, params (string, object)[] prefs)
     {
         var play = new Play(seed);
-        play.Seed(("active_notice", "1.99.01"), ("date", "991231"), ("inven0", 1));
+        play.Seed(("active_notice", "1.99.01"), ("vc", "1.99.01"), ("date", "991231"), ("inven0", 1));
         play.Seed(prefs);
         return play;
     }
@@ -74,6 +74,11 @@ public class BasicsTests
         Assert.Equal("empty", screen["inven16"]);
         Assert.Equal("123,456", screen["lbGold"]);
         Assert.Equal(("17", "4"), (back.Pref("iv"), back.Pref("fd")));
+
+        // A save from 1.30.00 (gold an int under "gd") keeps its gold; at level 45 its field grows to 8.
+        using var old = Returning(1, ("vc", "1.30.00"), ("gd", 50000), ("lv", 45), ("fd", 4));
+        Assert.Equal("50,000", Play.Screen(old.Run("tap Title", "show"))["lbGold"]);
+        Assert.Equal(("50000", "8", "1.99.01"), (old.Pref("gold"), old.Pref("fd"), old.Pref("vc")));
     }
 
     [Fact]
@@ -81,8 +86,9 @@ public class BasicsTests
     {
         using var play = new Play();
         var output = play.Run("tap Title", "call Cs_Main.BtnPanel_Close goPnDataInfo", "wait 1.2",
-            "call Cs_Shop.Btn_Close_Front", "wait 0.3", "drag inven0 Field", "call Cs_Main.BtnBuyTop",
+            "call Cs_Shop.Btn_Close_Front", "wait 0.3", "drag inven0 Btn_Sell", "show uiIcon", "drag inven0 Field", "call Cs_Main.BtnBuyTop",
             "drag inven1 inven0", "wait 1", "show");
+        Assert.Contains("uiIcon: shown, at (0, 0, 0), sprite top_1 fill 1 alpha 1", output); // not sold, back in its slot
         Assert.Contains("goPnTuto0: (gone)", output);
         Assert.Contains("goPnTuto1: open", output);
         Assert.Contains("goPnTuto1: (gone)", output);
