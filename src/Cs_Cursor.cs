@@ -67,6 +67,9 @@ public class Cs_Cursor : MonoBehaviour
                             goSlot0.GetComponent<Cs_TopSlot>().PickUp();
 
                             v3PrevPos = Input.mousePosition;
+                            // The history starts at the press point, in the units v3Pos is kept in,
+                            // not at the last drag's positions.
+                            v2f = v1f = v3Pos = uiCamera != null ? new Vector3(Mathf.Clamp01(v3PrevPos.x / Screen.width), Mathf.Clamp01(v3PrevPos.y / Screen.height), 0f) : v3PrevPos;
                             blGrab = true;
 
                             // The sell button is highlighted only while dragging, and it is reset
@@ -93,7 +96,7 @@ public class Cs_Cursor : MonoBehaviour
 			if (blGrab == true && goSlot0.GetComponent<Cs_TopSlot>().blRunning == false)
 			{
                 // Each drag frame shifts the history by one, so v3PrevPos holds the position from
-                // three frames before v3Pos.
+                // three frames before v3Pos, or the press point on a shorter drag.
                 v3PrevPos = v2f;
                 v2f = v1f;
                 v1f = v3Pos;
