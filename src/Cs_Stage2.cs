@@ -595,12 +595,12 @@ public class Cs_Stage2 : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Advances the purchasable top by one when the price passes 60% of costGoldArr[index], but
+	/// Advances the purchasable top by one when the price passes 60% of s2costGoldArr[index], but
 	/// only below top 25 and only for indexes up to inNewTop - 5. The new top's price then comes
 	/// from its own saved buy count.
 	/// </summary>
 	public long Change_InGet(long price, int index) {
-		if (inGet < 25 && index <= inNewTop - 5 && price > Cs_DB.instance.costGoldArr [index] * 0.6) {
+		if (inGet < 25 && index <= inNewTop - 5 && price > Cs_DB.instance.s2costGoldArr [index] * 0.6) {
 			inGet++;
 			price = Set_Price (inGet);
 			uiGetTop.spriteName = "s2top_" + inGet;

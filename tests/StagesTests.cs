@@ -71,6 +71,10 @@ public class StagesTests
         o = auto.Run(ToDropStage.Concat(new[] { "call DS_Auto.BtnPanel_Auto", "wait 0.3", "call Cs_Ad.Btn_Auto_DS",
             "call DS_Auto.BtnPanel_Auto_Close", "wait 17.5" }).ToArray());
         Assert.Contains("lbDropGold: 62", o);
+
+        // The buyable top advances past 60% of stage two's own next cost: 2,198 stays under 5,250 x 0.6.
+        using var price = Player(1, ("S2inv0", 0), ("s2buyCount1", 4));
+        Assert.Contains("lbPrice2: 1,998 -> 2,198", price.Run(ToDropStage.Append("call Cs_Stage2.BtnBuyTop").ToArray()));
     }
 
     [Fact]
