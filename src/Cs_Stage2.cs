@@ -470,7 +470,7 @@ public class Cs_Stage2 : MonoBehaviour {
 
 	/// <summary>
 	/// Levels 1-20 need lv², e.g. 10 gives 100; level 30 needs 30 * 37 = 1110; level 50 needs 50 *
-	/// 59 = 2950. At level 100 no branch matches, so inExpMax keeps whatever value it already had.
+	/// 59 = 2950; from level 81 on, lv * (lv + 13), e.g. 100 gives 11300.
 	/// </summary>
 	void Calc_Exp() {
 		if (inLv < 21) {
@@ -481,7 +481,7 @@ public class Cs_Stage2 : MonoBehaviour {
 			inExpMax = inLv * (inLv + 9);
 		} else if (inLv < 81) {
 			inExpMax = inLv * (inLv + 11);
-		} else if (inLv < 100) {
+		} else {
 			inExpMax = inLv * (inLv + 13);
 		}
 	}
