@@ -93,10 +93,10 @@ public class DS_Auto : MonoBehaviour {
 
     public void BtnAct_Auto( int type = 0 )
     {
-        if ( inAutoTime < 480 )
+        if ( inAutoTime <= 480 )
         {
             // Any non-zero type caps the result at 241. For example, 200 + 120 = 320 becomes 241.
-            // Type 0, the gem path, is uncapped and can reach 479 + 120 = 599.
+            // Type 0, the gem path, is uncapped and can reach 480 + 120 = 600.
             inAutoTime += 120;
 
             if ( type != 0 )

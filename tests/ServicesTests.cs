@@ -183,6 +183,12 @@ public class ServicesTests
         Assert.Matches("Btn_Auto2: shown.* greyed, button off, collider off", o);
         Assert.False(Play.Screen(o).ContainsKey("goPnAuto2"));  // and it does not reopen
         Assert.Equal("91", p.Pref("di"));
+
+        // A diamond buy at exactly 480 adds its time too: 480 + 120 = 600, one tick later 9:59.
+        o = p.Run("tap Title", "wait 2", "call Cs_Stage2.Btn_Move_Drop_Stage", "wait 2.5", "call DS_Auto.BtnPanel_Auto", "wait 0.3",
+            "call Cs_Ad.Btn_Auto_DS", "call Cs_Ad.Btn_Auto_DS", "call Cs_Ad.Btn_Auto_DS", "wait 1",
+            "call DS_Auto.BtnAct_Auto_Dia", "call DS_Auto.BtnAct_Auto_Dia", "call DS_Auto.BtnAct_Auto_Dia", "wait 1");
+        Assert.Contains("lbAuto2: 4:00 -> 9:59", o);
     }
 
     [Fact]
