@@ -147,7 +147,7 @@ public class DS_Cursor : MonoBehaviour
                         }
                         else if (goSlot0.GetComponent<DS_TopSlot>().tdSlot.inTopLv == goSlot1.GetComponent<DS_TopSlot>().tdSlot.inTopLv)
                         {
-                            if (goSlot1.GetComponent<DS_TopSlot>().blGift)
+                            if (goSlot1.GetComponent<DS_TopSlot>().blGift && goSlot0.name != goSlot1.name)
                             {
                                 TopData temp = goSlot0.GetComponent<DS_TopSlot>().tdSlot;
                                 goSlot0.GetComponent<DS_TopSlot>().Set(goSlot1.GetComponent<DS_TopSlot>().tdSlot);

@@ -75,6 +75,13 @@ public class StagesTests
         // The buyable top advances past 60% of stage two's own next cost: 2,198 stays under 5,250 x 0.6.
         using var price = Player(1, ("S2inv0", 0), ("s2buyCount1", 4));
         Assert.Contains("lbPrice2: 1,998 -> 2,198", price.Run(ToDropStage.Append("call Cs_Stage2.BtnBuyTop").ToArray()));
+
+        // A gift bought with diamonds, unwrapped by a cloud load, keeps its mark when dropped back on its own slot.
+        using var gift = Player(1, ("S2inv9", 0));
+        o = gift.Run(ToDropStage.Concat(new[] { "call DS_Shop.BtnPanel_Shop", "wait 0.3", "tap Btn_Buy_Top_6", "call DS_Shop.PnShop_Close",
+            "call Cs_Login.Btn_Cloud_Save", "call Cs_Login._Test_SaveToCloud", "wait 1", "call Cs_Login._Test_LoadFromCloud", "wait 1",
+            "call Cs_Login.Btn_Save_Cancel", "hold S2inv9 0.5", "show" }).ToArray());
+        Assert.Equal("s2top_6 gift", Play.Screen(o)["S2inv9"]);
     }
 
     [Fact]
