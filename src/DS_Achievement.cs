@@ -234,10 +234,10 @@ public class DS_Achievement : MonoBehaviour {
         uiAchiv_Bell2.spriteName = "inactive_bell";
         Cs_Stage2.instance.lbDia.text = Cs_Main.instance.inDia.ToString("n0");
         lbAchiv2Lv.text = (PlayerPrefs.GetInt("s2aby", 20) / 20 - 1).ToString();
-        lbAchiv2.text = (PlayerPrefs.GetInt("s2by", 0) + Cs_Stage2.instance.Total_buyCount()) + " / " + PlayerPrefs.GetInt("s2aby", 20);
+        lbAchiv2.text = Cs_Stage2.instance.Total_buyCount() + " / " + PlayerPrefs.GetInt("s2aby", 20);
         // The float cast keeps this from becoming integer division. With target 60 after a claim
         // and a count of 50: (50 - 40) / 20 = 0.5.
-        uiAchiv2.fillAmount = (PlayerPrefs.GetInt("s2by", 0) + Cs_Stage2.instance.Total_buyCount() - (PlayerPrefs.GetInt("s2aby", 20) - 20)) / ((float)PlayerPrefs.GetInt("s2aby", 20) - (PlayerPrefs.GetInt("s2aby", 20) - 20));
+        uiAchiv2.fillAmount = (Cs_Stage2.instance.Total_buyCount() - (PlayerPrefs.GetInt("s2aby", 20) - 20)) / ((float)PlayerPrefs.GetInt("s2aby", 20) - (PlayerPrefs.GetInt("s2aby", 20) - 20));
         if (uiAchiv2.fillAmount >= 1f)
         {
             goBtnAchiv2.GetComponent<UIButton>().isEnabled = true;
