@@ -126,8 +126,11 @@ public class DS_Top : MonoBehaviour
             // sprite is applied and a level 8 top's event icon moves.
             if (gameObject.name.Substring(0, 2) == "go")
             {
-                Coroutine = CollisionEffect(crashPower);
-                StartCoroutine(Coroutine);
+                // The field takes the new tilt only once it has started, so the new tilt stops the
+                // previous one, not itself.
+                IEnumerator crtTilt = CollisionEffect(crashPower);
+                StartCoroutine(crtTilt);
+                Coroutine = crtTilt;
 
                 if (inCrash == 2)
                 {
