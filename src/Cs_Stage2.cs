@@ -470,7 +470,7 @@ public class Cs_Stage2 : MonoBehaviour {
 
 	/// <summary>
 	/// Levels 1-20 need lv², e.g. 10 gives 100; level 30 needs 30 * 37 = 1110; level 50 needs 50 *
-	/// 59 = 2950. At level 100 no branch matches, so inExpMax keeps whatever value it already had.
+	/// 59 = 2950; from level 81 on, lv * (lv + 13), e.g. 100 gives 11300.
 	/// </summary>
 	void Calc_Exp() {
 		if (inLv < 21) {
@@ -481,7 +481,7 @@ public class Cs_Stage2 : MonoBehaviour {
 			inExpMax = inLv * (inLv + 9);
 		} else if (inLv < 81) {
 			inExpMax = inLv * (inLv + 11);
-		} else if (inLv < 100) {
+		} else {
 			inExpMax = inLv * (inLv + 13);
 		}
 	}
@@ -595,12 +595,12 @@ public class Cs_Stage2 : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Advances the purchasable top by one when the price passes 60% of costGoldArr[index], but
+	/// Advances the purchasable top by one when the price passes 60% of s2costGoldArr[index], but
 	/// only below top 25 and only for indexes up to inNewTop - 5. The new top's price then comes
 	/// from its own saved buy count.
 	/// </summary>
 	public long Change_InGet(long price, int index) {
-		if (inGet < 25 && index <= inNewTop - 5 && price > Cs_DB.instance.costGoldArr [index] * 0.6) {
+		if (inGet < 25 && index <= inNewTop - 5 && price > Cs_DB.instance.s2costGoldArr [index] * 0.6) {
 			inGet++;
 			price = Set_Price (inGet);
 			uiGetTop.spriteName = "s2top_" + inGet;
