@@ -132,9 +132,9 @@ public class Cs_Cursor : MonoBehaviour
 						}
 						else if (goSlot0.GetComponent<Cs_TopSlot>().tdSlot.inTopLv == goSlot1.GetComponent<Cs_TopSlot>().tdSlot.inTopLv)
 						{
-                            // On a gift slot of the same level, the contents swap and the gift
-                            // marker follows to the source slot.
-                            if (goSlot1.GetComponent<Cs_TopSlot>().blGift == true)
+                            // On another gift slot of the same level, the contents swap and the
+                            // gift marker follows to the source slot.
+                            if (goSlot1.GetComponent<Cs_TopSlot>().blGift == true && goSlot0.name != goSlot1.name)
                             {
                                 TopData tdTemp = goSlot0.GetComponent<Cs_TopSlot>().tdSlot;
                                 goSlot0.GetComponent<Cs_TopSlot>().Set(goSlot1.GetComponent<Cs_TopSlot>().tdSlot);

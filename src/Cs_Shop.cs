@@ -272,7 +272,7 @@ public class Cs_Shop : MonoBehaviour
                 }
                 else
                 {
-                    inSellPrice = (long)(Cs_DB.instance.costGoldArr[goSell.GetComponent<DS_TopSlot>().tdSlot.inTopLv - 1] * 0.5f);
+                    inSellPrice = (long)(Cs_DB.instance.s2costGoldArr[goSell.GetComponent<DS_TopSlot>().tdSlot.inTopLv - 1] * 0.5f);
                 }
 
                 for (int i = 1; i < goSell.GetComponent<DS_TopSlot>().tdSlot.inTopLv; i++)

@@ -117,9 +117,9 @@ public class DS_Top : MonoBehaviour
             // timer runs down.
             float flGolden100 = flGolden / 30.0f;
 
-            // Each hit costs 3 seconds of power and adds 0.1 to the combo multiplier, e.g. 4 hits
-            // show "x 1.4".
-            flPowerNow -= 3;
+            // Each hit costs 3 seconds of power, down to 0, and adds 0.1 to the combo multiplier,
+            // e.g. 4 hits show "x 1.4".
+            flPowerNow = Mathf.Clamp(flPowerNow - 3f, 0f, flPowerMax);
             inCrash++;
 
             // Only "go" tops tilt and swap to the cracked sprite. On the second hit only, the "_0"

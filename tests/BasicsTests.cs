@@ -143,6 +143,13 @@ public class BasicsTests
         Assert.Equal("empty", screen["inven2"]);
         Assert.Equal("22 / 25", screen["lbExp"]); // 10 and 6 for the merges, 6 for the sale
         Assert.Equal("23,437", screen["lbGold"]);
+
+        // A shop gift, unwrapped by a cloud load, keeps its mark when dropped back on its own slot.
+        using var gift = Returning(1, ("lv", 30), ("nt", 16), ("iv", 15), ("di", 100), ("gold", "500000000"));
+        output = InMain(gift, "call Cs_Shop.BtnPanel_Shop", "wait 0.3", "tap Btn_Buy_Top_14", "call Cs_Shop.PnShop_Close",
+            "call Cs_Login.Btn_Cloud_Save", "call Cs_Login._Test_SaveToCloud", "wait 1", "call Cs_Login._Test_LoadFromCloud", "wait 1",
+            "call Cs_Login.Btn_Save_Cancel", "hold inven1 0.5", "show");
+        Assert.Equal("top_14 gift", Play.Screen(output)["inven1"]);
     }
 
     [Fact]

@@ -82,6 +82,10 @@ public class StagesTests
             "call Cs_Login.Btn_Cloud_Save", "call Cs_Login._Test_SaveToCloud", "wait 1", "call Cs_Login._Test_LoadFromCloud", "wait 1",
             "call Cs_Login.Btn_Save_Cancel", "hold S2inv9 0.5", "show" }).ToArray());
         Assert.Equal("s2top_6 gift", Play.Screen(o)["S2inv9"]);
+
+        // A top past the shop's buttons sells for half of stage two's own cost: 787,828 / 2 for a 6.
+        using var sell = Player(1, ("S2inv0", 6));
+        Assert.Contains("lbSellGold: 393,914", sell.Run(ToDropStage.Append("drag S2inv0 Btn_Sell").ToArray()));
     }
 
     [Fact]
