@@ -115,7 +115,7 @@ public class Cs_Main : MonoBehaviour
 
     void CreateEvent()
     {
-        GameObject goEvent = Instantiate(pfEvent, tfEvent) as GameObject;
+        GameObject goEvent = Instantiate(pfEvent, tfEvent);
         goEvent.transform.localScale = Vector3.one;
 
     }
@@ -133,7 +133,7 @@ public class Cs_Main : MonoBehaviour
             {
                 if (PlayerPrefs.GetInt("inven" + i) == 0)
                 {
-                    GameObject goGift = GameObject.Find("inven" + i) as GameObject;
+                    GameObject goGift = GameObject.Find("inven" + i);
                     goGift.GetComponent<Cs_TopSlot>().Set(tdGift);
                     inGift++;
                     break;
@@ -147,7 +147,7 @@ public class Cs_Main : MonoBehaviour
         Vector3 v3Now = new Vector3(0f, 1f, 0f);
         Vector3 v3Target = new Vector3(Random.Range(-300f, 300f), Random.Range(-250f, 150f), 0f);
 
-        GameObject goAuto = Instantiate(pfAuto, Cs_Cursor.instance.tfField) as GameObject;
+        GameObject goAuto = Instantiate(pfAuto, Cs_Cursor.instance.tfField);
         goAuto.transform.position = v3Now;
         TweenPosition.Begin(goAuto, 0.2f, v3Target);
         yield return new WaitForSeconds(0.19f);
@@ -156,7 +156,7 @@ public class Cs_Main : MonoBehaviour
         // destroyed along with goAuto.
         Destroy(goAuto);
 
-        GameObject goTop = Instantiate(pfGolden, goAuto.transform) as GameObject;
+        GameObject goTop = Instantiate(pfGolden, goAuto.transform);
         goTop.transform.SetParent(tfField);
 
         StartCoroutine(CrtGoldenTimer());
@@ -731,7 +731,7 @@ public class Cs_Main : MonoBehaviour
     {
         if (!Cs_Stage2.instance.blInDropStage)
         {
-            merge = go as GameObject;
+            merge = go;
             uiChance1.enabled = true;
             uiChance2.enabled = true;
             uiChance1_S2.enabled = false;
@@ -747,7 +747,7 @@ public class Cs_Main : MonoBehaviour
         }
         else
         {
-            merge = go as GameObject;
+            merge = go;
             uiChance1.enabled = false;
             uiChance2.enabled = false;
             uiChance1_S2.enabled = true;
@@ -794,7 +794,7 @@ public class Cs_Main : MonoBehaviour
     {
         if (!Cs_Stage2.instance.blInDropStage)
         {
-            gift = go as GameObject;
+            gift = go;
             tdGift0 = td;
             // The gift offer is always the given top plus two levels.
             tdGift2 = new TopData(td.inTopLv + 2, "top_" + (td.inTopLv + 2), 0, 0);
@@ -807,7 +807,7 @@ public class Cs_Main : MonoBehaviour
         }
         else
         {
-            gift = go as GameObject;
+            gift = go;
             tdGift0 = td;
             tdGift2 = new TopData(td.inTopLv + 2, "s2top_" + (td.inTopLv + 2), 0, 0);
             uiGift0.enabled = false;
@@ -1195,7 +1195,7 @@ public class Cs_Main : MonoBehaviour
                 if (PlayerPrefs.GetInt("inven" + i) == 0)
                 {
                     TopData td = new TopData(inGet, "top_" + inGet, 0, 0);
-                    GameObject go = GameObject.Find("inven" + i) as GameObject;
+                    GameObject go = GameObject.Find("inven" + i);
                     go.GetComponent<Cs_TopSlot>().Set(td);
 
                     // Gold is deducted directly. GoldGain(0) then only refreshes the labels and
