@@ -84,7 +84,7 @@ public class Cs_Main : MonoBehaviour
             inEventTime = Random.Range(20, 30);
             inEventType = Random.Range(0, 3);
             yield return new WaitForSeconds(inEventTime);
-            if ((inEventType == 0))
+            if (inEventType == 0)
             {
                 if (Cs_Stage2.instance.blInDropStage == false)
                 {
