@@ -660,12 +660,12 @@ public class Cs_Main : MonoBehaviour
         // ad purchase to gold purchase.
         if (inNewTop >= 6)
         {
-            Cs_ShopBtn bomb_btn = Cs_Shop.instance.Btn_Buy_Top[instance.inNewTop - 5];
-            if (bomb_btn.BtnType == Cs_ShopBtn.btn_type.purch_ad)
+            Cs_ShopBtn shopBtn = Cs_Shop.instance.Btn_Buy_Top[instance.inNewTop - 5];
+            if (shopBtn.BtnType == Cs_ShopBtn.btn_type.purch_ad)
             {
-                bomb_btn.BtnType = Cs_ShopBtn.btn_type.purch_gold;
+                shopBtn.BtnType = Cs_ShopBtn.btn_type.purch_gold;
                 Cs_Shop.instance.goFree.SetActive(false);
-                bomb_btn.GetComponent<Cs_ShopBtn>().BtnSetting(0);
+                shopBtn.GetComponent<Cs_ShopBtn>().BtnSetting(0);
                 StartCoroutine(Cs_Shop.instance.BtnEvent());
             }
         }
