@@ -206,7 +206,7 @@ public class Cs_Main : MonoBehaviour
             // A negative stored int is treated as overflow and clamped to int.MaxValue.
             if (inGold < 0)
             {
-                inGold = 2147483647;
+                inGold = int.MaxValue;
             }
 
             PlayerPrefs.SetString("gold", inGold.ToString());
