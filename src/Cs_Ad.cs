@@ -27,7 +27,7 @@ public class Cs_Ad : MonoBehaviour
     bool bBannerLoaded = true;
 
     bool ShowReward;
-    ads_type tempType;
+    ads_type rewardType;
 
     void Awake()
     {
@@ -131,7 +131,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void HandleinterstitialAdClosed(object sender, System.EventArgs args)
     {
-        // The pending tempType reward is also granted when an interstitial closes. This lets the
+        // The pending rewardType reward is also granted when an interstitial closes. This lets the
         // fallback interstitial from RewardviewAdshow still pay out the reward the player asked
         // for.
         ShowReward = true;
@@ -157,7 +157,7 @@ public class Cs_Ad : MonoBehaviour
         {
             RequestRewardviewAd();
 
-            // With no rewarded video ready, an interstitial is shown instead and tempType is kept,
+            // With no rewarded video ready, an interstitial is shown instead and rewardType is kept,
             // so closing it still grants the reward. If that interstitial isn't loaded either,
             // nothing is shown and only the error events are logged.
             interstitialAdshow();
@@ -174,7 +174,7 @@ public class Cs_Ad : MonoBehaviour
         // nothing.
         if (!ShowReward)
         {
-            tempType = ads_type.none;
+            rewardType = ads_type.none;
         }
         RequestRewardviewAd();
     }
@@ -191,7 +191,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void RewardEffect()
     {
-        switch(tempType)
+        switch(rewardType)
         {
             case ads_type.Rwd_Auto:
                 Cs_Auto.instance.BtnAct_Auto(1);
@@ -230,17 +230,17 @@ public class Cs_Ad : MonoBehaviour
         RequestRewardviewAd();
 
         
-        // Clearing tempType to none means a later flag with no button press matches no case and
+        // Clearing rewardType to none means a later flag with no button press matches no case and
         // grants nothing.
         ShowReward = false;
-        tempType = ads_type.none;
+        rewardType = ads_type.none;
     }
 
     enum ads_type { none, Rwd_Auto, Rwd_Auto_DS, Rwd_Merge, Rwd_Gift, Rwd_Comeback, Rwd_Shop , Rwd_Shop_DS , Rwd_Dungeon };
 
     public void Btn_Auto()
     {
-        tempType = ads_type.Rwd_Auto;
+        rewardType = ads_type.Rwd_Auto;
 
         FirebaseAnalytics.LogEvent("btn_auto_ad");
 
@@ -251,7 +251,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void Btn_Auto_DS()
     {
-        tempType = ads_type.Rwd_Auto_DS;
+        rewardType = ads_type.Rwd_Auto_DS;
 
         FirebaseAnalytics.LogEvent("btn_auto_ad_stage2");
         
@@ -263,7 +263,7 @@ public class Cs_Ad : MonoBehaviour
     {
 
 
-        tempType = ads_type.Rwd_Merge;
+        rewardType = ads_type.Rwd_Merge;
 
         FirebaseAnalytics.LogEvent("btn_chance_ad");
 
@@ -275,7 +275,7 @@ public class Cs_Ad : MonoBehaviour
     {
 
 
-        tempType = ads_type.Rwd_Gift;
+        rewardType = ads_type.Rwd_Gift;
 
         FirebaseAnalytics.LogEvent("btn_gift_ad");
 
@@ -286,7 +286,7 @@ public class Cs_Ad : MonoBehaviour
     {
 
 
-        tempType = ads_type.Rwd_Comeback;
+        rewardType = ads_type.Rwd_Comeback;
 
         // The comeback press is logged under a separate event while in the drop stage.
         if(!Cs_Stage2.instance.blInDropStage)
@@ -306,7 +306,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void Btn_Shop()
     {
-        tempType = ads_type.Rwd_Shop;
+        rewardType = ads_type.Rwd_Shop;
 
         FirebaseAnalytics.LogEvent("btn_shop_ad");
 
@@ -315,7 +315,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void Btn_Shop_DS()
     {
-        tempType = ads_type.Rwd_Shop_DS;
+        rewardType = ads_type.Rwd_Shop_DS;
         FirebaseAnalytics.LogEvent("btn_shop_ad_stage2");
         RewardviewAdshow();
     }
@@ -329,7 +329,7 @@ public class Cs_Ad : MonoBehaviour
         // is shown, unless a warning is already up.
         if(Cs_Main.instance.Count_Top() > 7)
         {
-            tempType = ads_type.Rwd_Dungeon;
+            rewardType = ads_type.Rwd_Dungeon;
             FirebaseAnalytics.LogEvent("btn_dungeon_slot_ad");
 
             RewardviewAdshow();
