@@ -76,8 +76,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void RequestBannerAd()
     {
-        string adUnitId = string.Empty;
-        adUnitId = stId_And_Ban;
+        string adUnitId = stId_And_Ban;
 
         bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Top);
         
@@ -97,8 +96,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void RequestinterstitialAdAd()
     {
-        string adUnitId = string.Empty;
-        adUnitId = stId_And_Int;
+        string adUnitId = stId_And_Int;
 
         if (interstitialAd != null)
         {
@@ -141,8 +139,7 @@ public class Cs_Ad : MonoBehaviour
 
     public void RequestRewardviewAd()
     {
-        string adUnitId = string.Empty;
-        adUnitId = stId_And_Rwd;
+        string adUnitId = stId_And_Rwd;
         AdRequest request = new AdRequest.Builder().Build();
         Rewardview.LoadAd(request, adUnitId);
     }
