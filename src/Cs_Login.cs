@@ -508,12 +508,12 @@ public class Cs_Login : MonoBehaviour
 		// A stage-one-only save splits into 86 fields (indexes 0 to 85); a full save splits into
 		// 167 (indexes 0 to 166).
 		strList = strResData.Split (':');//parameters
-		int int_version = 0;
+		int cloudVersion = 0;
 		// The first field is the saver's app version with dots removed, as written by
-		// SaveDataForCloud; a non-numeric field leaves int_version at 0, which still passes the
+		// SaveDataForCloud; a non-numeric field leaves cloudVersion at 0, which still passes the
 		// check below, so stage one is restored.
-		int.TryParse (strList [0], out int_version);
-		vcode_prev = int_version;
+		int.TryParse (strList [0], out cloudVersion);
+		vcode_prev = cloudVersion;
 
 		// Starts high so that a failed parse of the running version leaves a large cap, but
 		// int.TryParse resets the out value to 0 on failure, so an unparsable version caps the
@@ -523,11 +523,11 @@ public class Cs_Login : MonoBehaviour
 		
 		// A save written by a newer build is treated as if written by this build, so fields this
 		// build does not know are never read.
-		if(int_version > intVersion){
-			int_version = intVersion;
+		if(cloudVersion > intVersion){
+			cloudVersion = intVersion;
 		}
 		
-		if(int_version > -1){
+		if(cloudVersion > -1){
 			// Field indexes must match the append order in SaveDataForCloud exactly; inserting or
 			// removing one field there shifts every later index here. Any field that is not an
 			// integer makes int.Parse throw, leaving the keys before it already overwritten.
@@ -627,7 +627,7 @@ public class Cs_Login : MonoBehaviour
 			
 			// Stage-two fields exist only in saves from version 19901 and later; older saves end
 			// after field 85, and indexes 86 to 166 would throw if read from them.
-			if(int_version >= 19901)
+			if(cloudVersion >= 19901)
 			{
 				PlayerPrefs.SetInt ("s2lv", int.Parse (strList[86]));//parameters
 				PlayerPrefs.SetString ("s2gold", strList [87]);//parameters
