@@ -494,11 +494,11 @@ public class Cs_Login : MonoBehaviour
 	/// always ends in a colon. With a null start, the first += still works because string
 	/// concatenation treats null as empty.
 	/// </summary>
-	private string GetIndex_Data(string str, string str2 = null){
+	private string GetIndex_Data(string prefix, string suffix = null){
 		string _data = null;
 		for (int i = 0; i < 30; ++i)
 		{
-			_data += PlayerPrefs.GetInt (str + i + str2, 0) + ":";
+			_data += PlayerPrefs.GetInt (prefix + i + suffix, 0) + ":";
 		}
 		return _data;
 	}
@@ -724,10 +724,10 @@ public class Cs_Login : MonoBehaviour
 	/// suffix; strList must already hold the split record and must have at least index + 30
 	/// entries, or indexing throws.
 	/// </summary>
-	public void SetIndex_Data(int index, string str, string str2 = null){
+	public void SetIndex_Data(int index, string prefix, string suffix = null){
 		for (int i = 0; i < 30; ++i)
 		{
-			PlayerPrefs.SetInt (str + i + str2, int.Parse (strList [index + i]));//parameters
+			PlayerPrefs.SetInt (prefix + i + suffix, int.Parse (strList [index + i]));//parameters
 		}
 	}
 	
