@@ -27,8 +27,7 @@ public class xNetworkTime : MonoBehaviour
             PlayerPrefs.SetString("sysString", nowDateTime.ToBinary().ToString());
             return true;
         }
-        long temp = Convert.ToInt64(savedDateString);
-        DateTime savedDate = DateTime.FromBinary(temp);
+        DateTime savedDate = DateTime.FromBinary(Convert.ToInt64(savedDateString));
         // Only the date parts are compared, so 23:59 followed by 00:01 the next day counts as a
         // new day.
         DateTime nowDate = new DateTime(nowDateTime.Year, nowDateTime.Month, nowDateTime.Day);
