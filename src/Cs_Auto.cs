@@ -138,28 +138,28 @@ public class Cs_Auto : MonoBehaviour {
             // At most one slot is thrown per frame, and only while the field has room.
             if (Cs_Main.instance.inFieldNow < Cs_Main.instance.inFieldMax)
             {
-                int num = 0;
+                int bestLevel = 0;
 
-                GameObject gameObject = null;
+                GameObject goBest = null;
 
                 // The strongest top that is idle, unlocked and not a gift; ties go to the lower
                 // index, and an empty slot (0) or a wrapped one (-1) is never picked.
                 for (int i = 0; i < 20; i++)
                 {
-                    if (PlayerPrefs.GetInt("inven" + i) > num && GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().blRunning == false && (GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().blLock == false && GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().blGift == false))
+                    if (PlayerPrefs.GetInt("inven" + i) > bestLevel && GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().blRunning == false && (GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().blLock == false && GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().blGift == false))
                     {
-                        num = PlayerPrefs.GetInt("inven" + i);
-                        gameObject = GameObject.Find("inven" + i);
+                        bestLevel = PlayerPrefs.GetInt("inven" + i);
+                        goBest = GameObject.Find("inven" + i);
                     }
                 }
 
-                if (gameObject != null && gameObject.GetComponent<Cs_TopSlot>().blRunning == false)
+                if (goBest != null && goBest.GetComponent<Cs_TopSlot>().blRunning == false)
                 {
                     Cs_Main.instance.inFieldNow++;
                     Cs_Main.instance.lbField.text = Cs_Main.instance.inFieldNow + "/" + Cs_Main.instance.inFieldMax;
-                    gameObject.GetComponent<Cs_TopSlot>().blRunning = true;
-                    gameObject.GetComponent<Cs_TopSlot>().blMoving = true;
-                    StartCoroutine(CrtThrow(gameObject));
+                    goBest.GetComponent<Cs_TopSlot>().blRunning = true;
+                    goBest.GetComponent<Cs_TopSlot>().blMoving = true;
+                    StartCoroutine(CrtThrow(goBest));
                 }
             }
         }

@@ -178,28 +178,28 @@ public class DS_Auto : MonoBehaviour {
             // At most one slot is thrown per frame, and only while the field has room.
             if (Cs_Stage2.instance.inFieldNow < Cs_Stage2.instance.inFieldMax)
             {
-                int num = 0;
+                int bestLevel = 0;
 
-                GameObject gameObject = null;
+                GameObject goBest = null;
 
                 // The strict comparison means a slot with saved value 0 is never picked, and ties
                 // go to the lower index.
                 for (int i = 0; i < 20; i++)
                 {
-                    if (PlayerPrefs.GetInt("S2inv" + i) > num && GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().blRunning == false && (GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().blLock == false && GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().blGift == false))
+                    if (PlayerPrefs.GetInt("S2inv" + i) > bestLevel && GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().blRunning == false && (GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().blLock == false && GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().blGift == false))
                     {
-                        num = PlayerPrefs.GetInt("S2inv" + i);
-                        gameObject = GameObject.Find("S2inv" + i);
+                        bestLevel = PlayerPrefs.GetInt("S2inv" + i);
+                        goBest = GameObject.Find("S2inv" + i);
                     }
                 }
 
-                if (gameObject != null && gameObject.GetComponent<DS_TopSlot>().blRunning == false)
+                if (goBest != null && goBest.GetComponent<DS_TopSlot>().blRunning == false)
                 {
                     Cs_Stage2.instance.inFieldNow++;
                     Cs_Stage2.instance.lbField.text = Cs_Stage2.instance.inFieldNow + "/" + Cs_Stage2.instance.inFieldMax;
-                    gameObject.GetComponent<DS_TopSlot>().blRunning = true;
-                    gameObject.GetComponent<DS_TopSlot>().blMoving = true;
-                    StartCoroutine(CrtThrow(gameObject));
+                    goBest.GetComponent<DS_TopSlot>().blRunning = true;
+                    goBest.GetComponent<DS_TopSlot>().blMoving = true;
+                    StartCoroutine(CrtThrow(goBest));
                 }
             }
 
