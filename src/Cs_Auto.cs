@@ -176,13 +176,13 @@ public class Cs_Auto : MonoBehaviour {
 
         if ( inAutoTime > 0 )
         {
-            int     num1     = inAutoTime / 60;
+            int     minutes  = inAutoTime / 60;
             // The "0#" format pads seconds to two digits. 125 seconds shows as 2:05.
-            float   num2     = inAutoTime % 60;
+            float   seconds  = inAutoTime % 60;
 
             lbAuto.enabled      = true;
-            lbAuto.text         = num1 + ":" + num2.ToString( "0#" );
-            lbAutoPanel.text    = num1 + ":" + num2.ToString( "0#" );
+            lbAuto.text         = minutes + ":" + seconds.ToString( "0#" );
+            lbAutoPanel.text    = minutes + ":" + seconds.ToString( "0#" );
         }
 
         else
