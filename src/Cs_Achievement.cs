@@ -38,32 +38,32 @@ public class Cs_Achievement : MonoBehaviour {
 			Cs_Main.instance.blPopup = true;
 			Achv_lbDia.text = Cs_Main.instance.inDia.ToString ("n0");
 
-			float f1;
+			float buyProgress;
 			if (PlayerPrefs.GetInt ("by", 0) + Cs_Main.instance.Total_buyCount () == 0) {
 				// A zero count gets a tiny nonzero value so the bar shows as just started; any
 				// fill under 1 keeps the claim button disabled.
-				f1 = 0.001f;
+				buyProgress = 0.001f;
 			} else {
 				// Subtracts the progress already covered by claimed steps; "aby" starts at 20 and
 				// grows by 20 per claim, so "aby" - 20 is the count at the start of the current
 				// step.
-				f1 = PlayerPrefs.GetInt ("by", 0) + Cs_Main.instance.Total_buyCount () - (PlayerPrefs.GetInt ("aby", 20) - 20);
+				buyProgress = PlayerPrefs.GetInt ("by", 0) + Cs_Main.instance.Total_buyCount () - (PlayerPrefs.GetInt ("aby", 20) - 20);
 			}
 
-			float f2;
+			float openProgress;
 			if (PlayerPrefs.GetInt ("ot", 0) == 0) {
-				f2 = 0.001f;
+				openProgress = 0.001f;
 			} else {
-				f2 = PlayerPrefs.GetInt ("ot", 0) - (PlayerPrefs.GetInt ("aot", 20) - 20);
+				openProgress = PlayerPrefs.GetInt ("ot", 0) - (PlayerPrefs.GetInt ("aot", 20) - 20);
 			}
 
-			float f4;
+			float goldenProgress;
 			if (PlayerPrefs.GetInt ("gdt", 0) == 0) {
-				f4 = 0.001f;
+				goldenProgress = 0.001f;
 			} else {
 				// Same scheme as purchases, but the golden step size is 10, so "agdt" starts at 10
 				// and "agdt" - 10 is the count already claimed.
-				f4 = PlayerPrefs.GetInt ("gdt", 0) - (PlayerPrefs.GetInt ("agdt", 10) - 10);
+				goldenProgress = PlayerPrefs.GetInt ("gdt", 0) - (PlayerPrefs.GetInt ("agdt", 10) - 10);
 			}
 
 			// Every button and bell is reset first so only the checks below can turn them back on;
@@ -99,11 +99,11 @@ public class Cs_Achievement : MonoBehaviour {
 			uiAchiv0.fillAmount = (PlayerPrefs.GetInt ("lv", 1) + 1) - PlayerPrefs.GetInt ("alv", 1);
 			uiAchiv1.fillAmount = (PlayerPrefs.GetInt ("nt", 1) + 1) - PlayerPrefs.GetInt ("ant", 1);
 			// The divisor always reduces to 20, so the bar is progress within the current
-			// 20-purchase step: with "aby" at 40 and 45 purchases, f1 is 45 - 20 = 25 and the fill
+			// 20-purchase step: with "aby" at 40 and 45 purchases, buyProgress is 45 - 20 = 25 and the fill
 			// is 25 / 20, which enables the claim.
-			uiAchiv2.fillAmount = f1 / (PlayerPrefs.GetInt ("aby", 20) - (PlayerPrefs.GetInt ("aby", 20) - 20));
-			uiAchiv3.fillAmount = f2 / (PlayerPrefs.GetInt ("aot", 20) - (PlayerPrefs.GetInt ("aot", 20) - 20));
-			uiAchiv4.fillAmount = f4 / (PlayerPrefs.GetInt ("agdt", 10) - (PlayerPrefs.GetInt ("agdt", 10) - 10));
+			uiAchiv2.fillAmount = buyProgress / (PlayerPrefs.GetInt ("aby", 20) - (PlayerPrefs.GetInt ("aby", 20) - 20));
+			uiAchiv3.fillAmount = openProgress / (PlayerPrefs.GetInt ("aot", 20) - (PlayerPrefs.GetInt ("aot", 20) - 20));
+			uiAchiv4.fillAmount = goldenProgress / (PlayerPrefs.GetInt ("agdt", 10) - (PlayerPrefs.GetInt ("agdt", 10) - 10));
 
 			//활성화
 			if (uiAchiv0.fillAmount >= 1) {

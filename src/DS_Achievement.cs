@@ -68,36 +68,36 @@ public class DS_Achievement : MonoBehaviour {
             Achv_lbDia.text = Cs_Main.instance.inDia.ToString("n0");
             // Count-based goals fill over the last step only. Purchase and gift steps are 20 wide,
             // golden steps are 10.
-            float num;
+            float buyProgress;
             // A zero count becomes 0.001 rather than 0. The bar then sits just above empty instead
             // of taking the negative value the formula below would give.
             if (Cs_Stage2.instance.Total_buyCount() == 0)
             {
-                num = 0.001f;
+                buyProgress = 0.001f;
             }
             else
             {
                 // This is progress inside the current step. With target 60 and 50 purchases: 50 -
                 // (60 - 20) = 10.
-                num = Cs_Stage2.instance.Total_buyCount() - (PlayerPrefs.GetInt("s2aby", 20) - 20);
+                buyProgress = Cs_Stage2.instance.Total_buyCount() - (PlayerPrefs.GetInt("s2aby", 20) - 20);
             }
-            float num2;
+            float openProgress;
             if (PlayerPrefs.GetInt("s2ot", 0) == 0)
             {
-                num2 = 0.001f;
+                openProgress = 0.001f;
             }
             else
             {
-                num2 = PlayerPrefs.GetInt("s2ot", 0) - (PlayerPrefs.GetInt("s2aot", 20) - 20);
+                openProgress = PlayerPrefs.GetInt("s2ot", 0) - (PlayerPrefs.GetInt("s2aot", 20) - 20);
             }
-            float num3;
+            float goldenProgress;
             if (PlayerPrefs.GetInt("s2gdt", 0) == 0)
             {
-                num3 = 0.001f;
+                goldenProgress = 0.001f;
             }
             else
             {
-                num3 = PlayerPrefs.GetInt("s2gdt", 0) - (PlayerPrefs.GetInt("s2agdt", 10) - 10);
+                goldenProgress = PlayerPrefs.GetInt("s2gdt", 0) - (PlayerPrefs.GetInt("s2agdt", 10) - 10);
             }
 
             // Set button enabled states directly
@@ -129,10 +129,10 @@ public class DS_Achievement : MonoBehaviour {
             // Level 5 with target 5 gives 5 + 1 - 5 = 1.
             uiAchiv0.fillAmount = PlayerPrefs.GetInt("s2lv", 1) + 1 - PlayerPrefs.GetInt("s2alv", 1);
             uiAchiv1.fillAmount = PlayerPrefs.GetInt("s2nt", 1) + 1 - PlayerPrefs.GetInt("s2ant", 1);
-            // The divisor always equals the step width, 20. With num 10 the fill is 10 / 20 = 0.5.
-            uiAchiv2.fillAmount = num / (PlayerPrefs.GetInt("s2aby", 20) - (PlayerPrefs.GetInt("s2aby", 20) - 20));
-            uiAchiv3.fillAmount = num2 / (PlayerPrefs.GetInt("s2aot", 20) - (PlayerPrefs.GetInt("s2aot", 20) - 20));
-            uiAchiv4.fillAmount = num3 / (PlayerPrefs.GetInt("s2agdt", 10) - (PlayerPrefs.GetInt("s2agdt", 10) - 10));
+            // The divisor always equals the step width, 20. With buyProgress 10 the fill is 10 / 20 = 0.5.
+            uiAchiv2.fillAmount = buyProgress / (PlayerPrefs.GetInt("s2aby", 20) - (PlayerPrefs.GetInt("s2aby", 20) - 20));
+            uiAchiv3.fillAmount = openProgress / (PlayerPrefs.GetInt("s2aot", 20) - (PlayerPrefs.GetInt("s2aot", 20) - 20));
+            uiAchiv4.fillAmount = goldenProgress / (PlayerPrefs.GetInt("s2agdt", 10) - (PlayerPrefs.GetInt("s2agdt", 10) - 10));
 
             if (uiAchiv0.fillAmount >= 1f)
             {
