@@ -100,7 +100,6 @@ public class DS_Achievement : MonoBehaviour {
                 goldenProgress = PlayerPrefs.GetInt("s2gdt", 0) - (PlayerPrefs.GetInt("s2agdt", 10) - 10);
             }
 
-            // Set button enabled states directly
             goBtnAchiv0.GetComponent<UIButton>().isEnabled = false;
             goBtnAchiv1.GetComponent<UIButton>().isEnabled = false;
             goBtnAchiv2.GetComponent<UIButton>().isEnabled = false;
