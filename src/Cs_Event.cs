@@ -44,7 +44,7 @@ public class Cs_Event : MonoBehaviour {
         CorAnim = EventAnimation();
         StartCoroutine(CorAnim);
         
-        goTarget = Instantiate(pfTarget, transform) as GameObject;
+        goTarget = Instantiate(pfTarget, transform);
         // Static field shared by every creature, so the camera lookup happens only once.
         if(uiCamera == null)
         {
@@ -266,7 +266,7 @@ public class Cs_Event : MonoBehaviour {
     {
         for (int i = 0; i < 5; i++)
         {
-            GameObject obj = Instantiate(efDamage) as GameObject;
+            GameObject obj = Instantiate(efDamage);
             obj.transform.parent = transform;
             obj.transform.localScale = Vector3.one;
             obj.SetActive(false);

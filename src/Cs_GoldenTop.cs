@@ -68,7 +68,7 @@ public class Cs_GoldenTop : MonoBehaviour {
     {
         for (int i = 0; i < 5; i++)
         {
-            GameObject obj = Instantiate(efDamage) as GameObject;
+            GameObject obj = Instantiate(efDamage);
             obj.transform.parent = transform;
             obj.transform.localScale = Vector3.one;
             obj.SetActive(false);

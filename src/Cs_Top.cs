@@ -190,7 +190,7 @@ public class Cs_Top : MonoBehaviour
     {
         Vector3 v3Now = this.transform.position;
         Vector3 v3Target = goSlot.transform.position;
-        GameObject goAuto = Instantiate(pfAuto, goSlot.transform) as GameObject;
+        GameObject goAuto = Instantiate(pfAuto, goSlot.transform);
         goAuto.GetComponent<UISprite>().spriteName = uiTop.spriteName;
 
         // A nonzero notAni makes the flying copy almost invisible (alpha 0.01).
