@@ -153,9 +153,7 @@ public class Cs_Cursor : MonoBehaviour
                                 // object is found by the "go_" + slot name given in FieldDrop.
                                 if(goSlot1.GetComponent<Cs_TopSlot>().blRunning == true)
                                 {
-                                    GameObject goDown;
-                                    goDown = GameObject.Find("go_" +goSlot1.GetComponent<Cs_TopSlot>().name);
-                                    goDown.GetComponent<Cs_Top>().Down(1);
+                                    GameObject.Find("go_" +goSlot1.GetComponent<Cs_TopSlot>().name).GetComponent<Cs_Top>().Down(1);
                                     goSlot1.GetComponent<Cs_TopSlot>().uiPower.enabled = false;
                                 }
 								goSlot0.GetComponent<Cs_TopSlot>().Set();

@@ -216,9 +216,8 @@ public class Cs_Event : MonoBehaviour {
         float dy = y2 - y1;
 
         float rad = Mathf.Atan2(dx, dy);
-        float angle = rad * Mathf.Rad2Deg;
 
-        return angle;
+        return rad * Mathf.Rad2Deg;
     }
 
 
