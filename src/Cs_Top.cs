@@ -38,7 +38,7 @@ public class Cs_Top : MonoBehaviour
     int inTopLv;
     int inGold;
     int inCrash;
-    string inSlotIndex;
+    string stSlotName;
 
     public bool blRunning;
     public bool blGoldDown;
@@ -52,7 +52,7 @@ public class Cs_Top : MonoBehaviour
     {
         if (tdData != null)
         {
-            inSlotIndex = name;
+            stSlotName = name;
             inGold = 0;
             inCrash = 0;
             inTopLv = tdData.inTopLv;
@@ -64,7 +64,7 @@ public class Cs_Top : MonoBehaviour
             lbCombo.enabled = false;
 
             uiTop.spriteName = tdData.stSpriteName;
-            goSlot = GameObject.Find(inSlotIndex);
+            goSlot = GameObject.Find(stSlotName);
             uiSlot = goSlot.GetComponent<Cs_TopSlot>().uiPower;
 
             // Particle layers stack: level 11 plays one, 16 two, 21 three and 26 all four. Only
@@ -152,10 +152,10 @@ public class Cs_Top : MonoBehaviour
             ptCrush.transform.localPosition = v * 500;
             ptCrush.Play();
 
-            // f is taken before this hit's power drain. g is remaining golden time out of 30, and
-            // since that time starts at 20, g is at most about 0.67.
-            float f = 1 - flPowerNow / flPowerMax; // 감속비율(순수 자동용)
-            float g = flGolden / 30;// 감속비율(골든 탑용)
+            // flPower100 is taken before this hit's power drain. flGolden100 is remaining golden
+            // time out of 30, and since that time starts at 20, flGolden100 is at most about 0.67.
+            float flPower100 = 1 - flPowerNow / flPowerMax; // 감속비율(순수 자동용)
+            float flGolden100 = flGolden / 30;// 감속비율(골든 탑용)
 
             flPowerNow = Mathf.Clamp(flPowerNow - 3f, 0f, flPowerMax); // 힘 소모
             inCrash++; // 충돌 수
@@ -172,9 +172,9 @@ public class Cs_Top : MonoBehaviour
             else // 만약 그게 아니면
             {
                 if (blRunning == true) // 순수 자동이면
-                    this.GetComponent<Rigidbody2D>().AddForce(-this.GetComponent<Rigidbody2D>().velocity * 3f * f); // 준비 탑의 감속비율에 정비례하여 감속되고
+                    this.GetComponent<Rigidbody2D>().AddForce(-this.GetComponent<Rigidbody2D>().velocity * 3f * flPower100); // 준비 탑의 감속비율에 정비례하여 감속되고
                 else // 만약 골든 탑 또는 이벤트 탑이면 
-                    this.GetComponent<Rigidbody2D>().AddForce(-this.GetComponent<Rigidbody2D>().velocity * 3f * g); // 탑의 남은 시간 비율에 정비례하여 감속된다.
+                    this.GetComponent<Rigidbody2D>().AddForce(-this.GetComponent<Rigidbody2D>().velocity * 3f * flGolden100); // 탑의 남은 시간 비율에 정비례하여 감속된다.
             }
         }
     }
@@ -338,9 +338,9 @@ public class Cs_Top : MonoBehaviour
         x2 -= x2 / 500;
         y2 -= y2 / 500;
 
-        Vector2 vNow = new Vector2(x1 + x2, y1 + y2);
+        Vector2 v2Direction = new Vector2(x1 + x2, y1 + y2);
 
-        GetComponent<Rigidbody2D>().AddForce(vNow * ((Cs_Auto.instance.blAuto == true) ? 3 : 1));
+        GetComponent<Rigidbody2D>().AddForce(v2Direction * ((Cs_Auto.instance.blAuto == true) ? 3 : 1));
     }
     void Start()
     {

@@ -33,7 +33,7 @@ public class DS_Top : MonoBehaviour
     int inTopLv;
     int inGold;
     int inCrash;
-    string inSlotIndex;
+    string stSlotName;
     public bool blRunning;
     bool blSlow;
     public bool blGoldDown;
@@ -46,7 +46,7 @@ public class DS_Top : MonoBehaviour
     {
         if (tdData != null)
         {
-            inSlotIndex = name;
+            stSlotName = name;
             inGold = 0;
             inCrash = 0;
             inTopLv = tdData.inTopLv;
@@ -59,7 +59,7 @@ public class DS_Top : MonoBehaviour
             flPowerNow = flPowerMax;
             lbCombo.enabled = false;
             uiTop.spriteName = tdData.stSpriteName;
-            goSlot = GameObject.Find(inSlotIndex);
+            goSlot = GameObject.Find(stSlotName);
             uiSlot = goSlot.GetComponent<DS_TopSlot>().uiPower;
             // Gold ticking starts here and reschedules itself forever, and it does not stop on its
             // own when the top returns.
@@ -317,8 +317,8 @@ public class DS_Top : MonoBehaviour
     {
         if (goDropEffect != null)
         {
-            GameObject pf_DropEffect = Instantiate(goDropEffect, Cs_Stage2.instance.tfField);
-            pf_DropEffect.transform.localPosition = new Vector2(this.gameObject.transform.localPosition.x, this.gameObject.transform.localPosition.y - 70);
+            GameObject goEffect = Instantiate(goDropEffect, Cs_Stage2.instance.tfField);
+            goEffect.transform.localPosition = new Vector2(this.gameObject.transform.localPosition.x, this.gameObject.transform.localPosition.y - 70);
         }
         Cs_Audio.instance.AudioDrag();
         // Golden countdown in seconds. It only drains while blRunning is false.
