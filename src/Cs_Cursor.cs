@@ -76,9 +76,9 @@ public class Cs_Cursor : MonoBehaviour
                             // on every release, whether or not anything was grabbed.
                             Cs_Main.instance.uiSell.spriteName = "icon_sale_open";
 
-                            var uiImg = Cs_Main.instance.uiSell.GetComponent<TweenScale>();
-                            uiImg.enabled = true;
-                            uiImg.PlayForward();
+                            var tweenScale = Cs_Main.instance.uiSell.GetComponent<TweenScale>();
+                            tweenScale.enabled = true;
+                            tweenScale.PlayForward();
 
                             Cs_Main.instance.uiSell.GetComponent<TweenAlpha>().enabled = true;
                             Cs_Main.instance.uiSell.GetComponent<TweenAlpha>().PlayForward();

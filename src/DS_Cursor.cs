@@ -149,9 +149,9 @@ public class DS_Cursor : MonoBehaviour
                         {
                             if (goSlot1.GetComponent<DS_TopSlot>().blGift && goSlot0.name != goSlot1.name)
                             {
-                                TopData temp = goSlot0.GetComponent<DS_TopSlot>().tdSlot;
+                                TopData tdTemp = goSlot0.GetComponent<DS_TopSlot>().tdSlot;
                                 goSlot0.GetComponent<DS_TopSlot>().Set(goSlot1.GetComponent<DS_TopSlot>().tdSlot);
-                                goSlot1.GetComponent<DS_TopSlot>().Set(temp);
+                                goSlot1.GetComponent<DS_TopSlot>().Set(tdTemp);
                                 // The gift marker moves to the source slot along with the gift's
                                 // contents.
                                 goSlot0.GetComponent<DS_TopSlot>().Special_Gift(true);
@@ -208,17 +208,17 @@ public class DS_Cursor : MonoBehaviour
                             {
                                 if (goSlot1.GetComponent<DS_TopSlot>().blGift)
                                 {
-                                    TopData temp = goSlot0.GetComponent<DS_TopSlot>().tdSlot;
+                                    TopData tdTemp = goSlot0.GetComponent<DS_TopSlot>().tdSlot;
                                     goSlot0.GetComponent<DS_TopSlot>().Set(goSlot1.GetComponent<DS_TopSlot>().tdSlot);
-                                    goSlot1.GetComponent<DS_TopSlot>().Set(temp);
+                                    goSlot1.GetComponent<DS_TopSlot>().Set(tdTemp);
                                     goSlot0.GetComponent<DS_TopSlot>().Special_Gift(true);
                                     goSlot1.GetComponent<DS_TopSlot>().Special_Gift(false);
                                 }
                                 else
                                 {
-                                    TopData temp = goSlot0.GetComponent<DS_TopSlot>().tdSlot;
+                                    TopData tdTemp = goSlot0.GetComponent<DS_TopSlot>().tdSlot;
                                     goSlot0.GetComponent<DS_TopSlot>().Set(goSlot1.GetComponent<DS_TopSlot>().tdSlot);
-                                    goSlot1.GetComponent<DS_TopSlot>().Set(temp);
+                                    goSlot1.GetComponent<DS_TopSlot>().Set(tdTemp);
                                 }
                             }
                             else goSlot0.GetComponent<DS_TopSlot>().Cancel();
