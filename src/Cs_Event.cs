@@ -44,7 +44,7 @@ public class Cs_Event : MonoBehaviour {
         CorAnim = EventAnimation();
         StartCoroutine(CorAnim);
         
-        goTarget = Instantiate(pfTarget, transform) as GameObject;
+        goTarget = Instantiate(pfTarget, transform);
         // Static field shared by every creature, so the camera lookup happens only once.
         if(uiCamera == null)
         {
@@ -216,9 +216,8 @@ public class Cs_Event : MonoBehaviour {
         float dy = y2 - y1;
 
         float rad = Mathf.Atan2(dx, dy);
-        float angle = rad * Mathf.Rad2Deg;
 
-        return angle;
+        return rad * Mathf.Rad2Deg;
     }
 
 
@@ -266,7 +265,7 @@ public class Cs_Event : MonoBehaviour {
     {
         for (int i = 0; i < 5; i++)
         {
-            GameObject obj = Instantiate(efDamage) as GameObject;
+            GameObject obj = Instantiate(efDamage);
             obj.transform.parent = transform;
             obj.transform.localScale = Vector3.one;
             obj.SetActive(false);
