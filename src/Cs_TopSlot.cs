@@ -227,32 +227,32 @@ public class Cs_TopSlot : MonoBehaviour
             // only opened if it holds a shop gift.
             if (tdSlot.inTopLv == -1)
             {
-                int ilevel;
+                int newLv;
                 if (Cs_Main.instance.inNewTop < 6)
                 {
                     // With inNewTop below 6 the upper bound comes from inGet; Random.Range on ints
                     // excludes the max, so inGet 2 gives levels up to 4 at most.
-                    ilevel = UnityEngine.Random.Range(Cs_Main.instance.inLv / 10 + 1, Cs_Main.instance.inGet * 2 + 1);
+                    newLv = UnityEngine.Random.Range(Cs_Main.instance.inLv / 10 + 1, Cs_Main.instance.inGet * 2 + 1);
                 }
                 else
                 {
                     // From inNewTop 6 on, the cap sits three under it; inNewTop 8 with inLv 25
                     // rolls 3 or 4.
-                    ilevel = UnityEngine.Random.Range(Cs_Main.instance.inLv / 10 + 1, Cs_Main.instance.inNewTop - 3);
+                    newLv = UnityEngine.Random.Range(Cs_Main.instance.inLv / 10 + 1, Cs_Main.instance.inNewTop - 3);
                 }
-                TopData tdNew = new TopData(ilevel, "top_" + ilevel, 0, 0);
+                TopData tdNew = new TopData(newLv, "top_" + newLv, 0, 0);
 
                 // The chance of the gift panel grows 10 points per inGet above 1 and stops at 40,
                 // so inGet 3 gives 20 and inGet 6 gives 40.
-                int rnd = Cs_Main.instance.inGet * 10 - 10;
-                if(rnd > 40)
+                int inProbability = Cs_Main.instance.inGet * 10 - 10;
+                if(inProbability > 40)
                 {
-                    rnd = 40;
+                    inProbability = 40;
                 }
 
                 // The gift panel only shows once the saved "nt" value is above 5; otherwise the
                 // rolled top goes straight into the slot.
-                if (UnityEngine.Random.Range(0, 100) < rnd && PlayerPrefs.GetInt("nt") > 5)
+                if (UnityEngine.Random.Range(0, 100) < inProbability && PlayerPrefs.GetInt("nt") > 5)
                 {
                     Cs_Main.instance.Panel_Gift(this.gameObject, tdNew);
                     Firebase.Analytics.FirebaseAnalytics.LogEvent("pop_gift");

@@ -190,16 +190,16 @@ public class DS_TopSlot : MonoBehaviour
         {
             if(tdSlot.inTopLv == -1)
             {
-                int inPik;
+                int newLv;
                 if(Cs_Stage2.instance.inNewTop < 6)
                 {
-                    inPik = UnityEngine.Random.Range((Cs_Stage2.instance.inLv / 10)+1, Cs_Stage2.instance.inNewTop);
+                    newLv = UnityEngine.Random.Range((Cs_Stage2.instance.inLv / 10)+1, Cs_Stage2.instance.inNewTop);
                 }
                 else
                 {
-                    inPik = UnityEngine.Random.Range((Cs_Stage2.instance.inLv / 10) + 1, Cs_Stage2.instance.inNewTop-3);
+                    newLv = UnityEngine.Random.Range((Cs_Stage2.instance.inLv / 10) + 1, Cs_Stage2.instance.inNewTop-3);
                 }
-                TopData tdGift = new TopData(inPik, "s2top_" + inPik, 0, 0);
+                TopData tdGift = new TopData(newLv, "s2top_" + newLv, 0, 0);
                 // Popup chance is inGet * 10 - 10 percent, capped at 40, e.g. inGet 3 gives 20 %.
                 // It is only offered once "nt" is above 5.
                 int inProbability = (Cs_Stage2.instance.inGet * 10) - 10;
