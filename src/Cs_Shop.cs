@@ -397,19 +397,19 @@ public class Cs_Shop : MonoBehaviour
         int DD = int.Parse(DateTime.Now.ToString("dd"));
         // With no stored date the default "000000" parses to year 0, month 0, day 0, so any real
         // date compares greater and the promo shows.
-        string str = PlayerPrefs.GetString("date", "000000");
-        int YYY = int.Parse(str.Substring(0, 2));
-        int MMM = int.Parse(str.Substring(2, 2));
-        int DDD = int.Parse(str.Substring(4, 2));
+        string savedDate = PlayerPrefs.GetString("date", "000000");
+        int savedYY = int.Parse(savedDate.Substring(0, 2));
+        int savedMM = int.Parse(savedDate.Substring(2, 2));
+        int savedDD = int.Parse(savedDate.Substring(4, 2));
 
         // Compares day first, then month, then year, each by greater-than alone. With a stored
         // "240131" and today "240201", the day check fails but the month check passes, so the
         // promo shows again.
-        if (DD > DDD)
+        if (DD > savedDD)
             return true;
-        else if (MM > MMM)
+        else if (MM > savedMM)
             return true;
-        else if (YY > YYY)
+        else if (YY > savedYY)
             return true;
 
         return false;
