@@ -312,7 +312,7 @@ public class Cs_Shop : MonoBehaviour
         else
         {
             Cs_Stage2.instance.GoldGain(inSellPrice, 0);
-            Cs_Stage2.instance.Exp(inSellExp, 1);
+            Cs_Stage2.instance.Exp(inSellExp, Cs_Main.CHANGETYPE.ADD);
             PlayerPrefs.SetInt("s2xp", Cs_Stage2.instance.inExpNow);
             PlayerPrefs.Save();
             goSell.GetComponent<DS_TopSlot>().Set(null);
