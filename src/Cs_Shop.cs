@@ -195,8 +195,7 @@ public class Cs_Shop : MonoBehaviour
             if (PlayerPrefs.GetInt("inven" + i) == 0)
             {
                 TopData td = new TopData(EventBtn.index, "top_" + EventBtn.index, 0, EventBtn.index);
-                GameObject g = GameObject.Find("inven" + i);
-                g.GetComponent<Cs_TopSlot>().Set(td);
+                GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().Set(td);
 
                 Cs_Main.instance.blGiftOverlap = false;
                 break;

@@ -209,8 +209,7 @@ public class DS_Shop : MonoBehaviour
             if (PlayerPrefs.GetInt("S2inv" + i) == 0)
             {
                 TopData tdGet = new TopData(EventBtn.index, "s2top_" + EventBtn.index, 0, EventBtn.index);
-                GameObject Go = GameObject.Find("S2inv" + i);
-                Go.GetComponent<DS_TopSlot>().Set(tdGet);
+                GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().Set(tdGet);
                 Cs_Stage2.instance.blGiftOverlap = false;
                 break;
             }
