@@ -162,14 +162,14 @@ public class DS_Shop : MonoBehaviour
             {
                 switch (Shop_Btn[i].GetComponent<DS_ShopBtn>().BtnType)
                 {
-                    case (DS_ShopBtn.btn_type.purch_gold):
+                    case DS_ShopBtn.btn_type.purch_gold:
                         if (Cs_Stage2.instance.inGold < Shop_Btn[i].GetComponent<DS_ShopBtn>().lcostGold)
                         {
                             Shop_Btn[i].GetComponent<DS_ShopBtn>().goInactive.SetActive(true);
                         }
                         break;
 
-                    case (DS_ShopBtn.btn_type.purch_dia):
+                    case DS_ShopBtn.btn_type.purch_dia:
                         if (Cs_Main.instance.inDia < Shop_Btn[i].GetComponent<DS_ShopBtn>().incostDia)
                         {
                             Shop_Btn[i].GetComponent<DS_ShopBtn>().goInactive.SetActive(true);

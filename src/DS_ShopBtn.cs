@@ -53,7 +53,7 @@ public class DS_ShopBtn : MonoBehaviour {
             }
             switch (BtnType)
             {
-                case (btn_type.purch_gold):
+                case btn_type.purch_gold:
                     Change_Btn("gold_64", Cs_Stage2.instance.Gold(lcostGold));
                     Change_Color(0.68f, 0.52f,0.32f);
                     // The inactive cover is only removed here; Mng_ShopBtn puts it back.
@@ -62,7 +62,7 @@ public class DS_ShopBtn : MonoBehaviour {
                         goInactive.SetActive(false);
                     }
                     break;
-                case (btn_type.purch_dia):
+                case btn_type.purch_dia:
                     Change_Btn("dia_64", incostDia.ToString());
                     Change_Color(0.93f, 0.5f, 0.79f);
                     if (Cs_Main.instance.inDia >= incostDia)
@@ -70,7 +70,7 @@ public class DS_ShopBtn : MonoBehaviour {
                         goInactive.SetActive(false);
                     }
                     break;
-                case (btn_type.purch_ad):
+                case btn_type.purch_ad:
                     Change_Btn("icon_ad", "FREE!");
                     Change_Color(0.28f, 0.4f, 0.75f);
                     if (goInactive.activeSelf)
