@@ -195,8 +195,7 @@ public class Cs_Shop : MonoBehaviour
             if (PlayerPrefs.GetInt("inven" + i) == 0)
             {
                 TopData td = new TopData(EventBtn.index, "top_" + EventBtn.index, 0, EventBtn.index);
-                GameObject g = GameObject.Find("inven" + i);
-                g.GetComponent<Cs_TopSlot>().Set(td);
+                GameObject.Find("inven" + i).GetComponent<Cs_TopSlot>().Set(td);
 
                 Cs_Main.instance.blGiftOverlap = false;
                 break;
@@ -312,7 +311,7 @@ public class Cs_Shop : MonoBehaviour
         else
         {
             Cs_Stage2.instance.GoldGain(inSellPrice, 0);
-            Cs_Stage2.instance.Exp(inSellExp, 1);
+            Cs_Stage2.instance.Exp(inSellExp, Cs_Main.CHANGETYPE.ADD);
             PlayerPrefs.SetInt("s2xp", Cs_Stage2.instance.inExpNow);
             PlayerPrefs.Save();
             goSell.GetComponent<DS_TopSlot>().Set(null);
@@ -397,19 +396,19 @@ public class Cs_Shop : MonoBehaviour
         int DD = int.Parse(DateTime.Now.ToString("dd"));
         // With no stored date the default "000000" parses to year 0, month 0, day 0, so any real
         // date compares greater and the promo shows.
-        string str = PlayerPrefs.GetString("date", "000000");
-        int YYY = int.Parse(str.Substring(0, 2));
-        int MMM = int.Parse(str.Substring(2, 2));
-        int DDD = int.Parse(str.Substring(4, 2));
+        string savedDate = PlayerPrefs.GetString("date", "000000");
+        int savedYY = int.Parse(savedDate.Substring(0, 2));
+        int savedMM = int.Parse(savedDate.Substring(2, 2));
+        int savedDD = int.Parse(savedDate.Substring(4, 2));
 
         // Compares day first, then month, then year, each by greater-than alone. With a stored
         // "240131" and today "240201", the day check fails but the month check passes, so the
         // promo shows again.
-        if (DD > DDD)
+        if (DD > savedDD)
             return true;
-        else if (MM > MMM)
+        else if (MM > savedMM)
             return true;
-        else if (YY > YYY)
+        else if (YY > savedYY)
             return true;
 
         return false;

@@ -162,14 +162,14 @@ public class DS_Shop : MonoBehaviour
             {
                 switch (Shop_Btn[i].GetComponent<DS_ShopBtn>().BtnType)
                 {
-                    case (DS_ShopBtn.btn_type.purch_gold):
+                    case DS_ShopBtn.btn_type.purch_gold:
                         if (Cs_Stage2.instance.inGold < Shop_Btn[i].GetComponent<DS_ShopBtn>().lcostGold)
                         {
                             Shop_Btn[i].GetComponent<DS_ShopBtn>().goInactive.SetActive(true);
                         }
                         break;
 
-                    case (DS_ShopBtn.btn_type.purch_dia):
+                    case DS_ShopBtn.btn_type.purch_dia:
                         if (Cs_Main.instance.inDia < Shop_Btn[i].GetComponent<DS_ShopBtn>().incostDia)
                         {
                             Shop_Btn[i].GetComponent<DS_ShopBtn>().goInactive.SetActive(true);
@@ -209,8 +209,7 @@ public class DS_Shop : MonoBehaviour
             if (PlayerPrefs.GetInt("S2inv" + i) == 0)
             {
                 TopData tdGet = new TopData(EventBtn.index, "s2top_" + EventBtn.index, 0, EventBtn.index);
-                GameObject Go = GameObject.Find("S2inv" + i);
-                Go.GetComponent<DS_TopSlot>().Set(tdGet);
+                GameObject.Find("S2inv" + i).GetComponent<DS_TopSlot>().Set(tdGet);
                 Cs_Stage2.instance.blGiftOverlap = false;
                 break;
             }
