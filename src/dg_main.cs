@@ -303,8 +303,8 @@ public class DG_Main : MonoBehaviour
 
         // Shifts the gold icon left as the text grows. For example, "1.5 M" is 5 characters,
         // giving x = -18*5 - 25 = -115.
-        float mval = lbGold.text.Length;
-        tfGold.localPosition = new Vector2(-18 * mval - 25, 0);
+        float textLength = lbGold.text.Length;
+        tfGold.localPosition = new Vector2(-18 * textLength - 25, 0);
     }
 
     /// <summary>
