@@ -110,8 +110,8 @@ public class DG_BossTop : MonoBehaviour
     IEnumerator Skill_1_CoolTime()
     {
         // Integer Range excludes the max, so the wait is 5 to 9 whole seconds.
-        float Sill_1_cool = Random.Range(5, 10);
-        yield return new WaitForSeconds(Sill_1_cool);
+        float coolTime = Random.Range(5, 10);
+        yield return new WaitForSeconds(coolTime);
         StartCoroutine("Use_Skill_1");
     }
 
