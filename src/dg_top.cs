@@ -96,8 +96,6 @@ public class DG_Top : MonoBehaviour
                         {
                             pt26.Play();
 
-                            var mainModule = pt21.main;
-
                             switch (tdData.inTopLv)
                             {
                                 case 26:
