@@ -58,11 +58,8 @@ public class Cs_Dungeon : MonoBehaviour
             inTicket = PlayerPrefs.GetInt("dgticket", 2);
 
             //매일
-            bool blReset = false;
             // A new day sets tickets back to 2. It does not add to what is left.
-            blReset = xNetworkTime.isDateUpdated();
-
-            if (blReset)
+            if (xNetworkTime.isDateUpdated())
             {
                 inTicket = 2;
                 PlayerPrefs.SetInt("dgticket", inTicket);
