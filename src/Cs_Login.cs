@@ -981,7 +981,7 @@ public class Cs_Login : MonoBehaviour
 	IEnumerator SaveLoadInfo(){
 		goSaveLoadBar.SetActive (true);
 		UILabel lbSaveLoadInfo = goSaveLoadBar.GetComponentInChildren<UILabel> ();
-		while (true && goSaveLoadBar.activeSelf) {
+		while (goSaveLoadBar.activeSelf) {
 			if (save_state == 1 || load_state == 1) {
 				lbSaveLoadInfo.text = strSaveLoadInfo + ".";
 				yield return new WaitForSeconds (0.5f);

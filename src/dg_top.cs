@@ -39,7 +39,7 @@ public class DG_Top : MonoBehaviour
     float flPowerMax;
     float flrunTime;
 
-    string inSlotIndex;
+    string stSlotName;
 
     public bool blRunning;
     bool blCombo;
@@ -61,7 +61,7 @@ public class DG_Top : MonoBehaviour
     {
         if (tdData != null)
         {
-            inSlotIndex = name;
+            stSlotName = name;
             inGold = 0;
             inCrash = 0; //충돌 횟수 초기화
             inTopLv = tdData.inTopLv;
@@ -74,7 +74,7 @@ public class DG_Top : MonoBehaviour
 
             uiTop.spriteName = tdData.stSpriteName;
 
-            goSlot = GameObject.Find(inSlotIndex);
+            goSlot = GameObject.Find(stSlotName);
             uiSlot = goSlot.GetComponent<DG_TopSlot>().uiPower;
 
             // The checks are nested, so effects stack. For example, level 22 plays pt11, pt16 and
