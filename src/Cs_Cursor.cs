@@ -122,7 +122,7 @@ public class Cs_Cursor : MonoBehaviour
 				{
 					if (hit.collider.tag == "Inventory")	//Merge
 					{
-						goSlot1 = hit.collider.gameObject; ;
+						goSlot1 = hit.collider.gameObject;
 
 						// When the target slot is empty, the top simply moves over.
 						if (goSlot1.GetComponent<Cs_TopSlot>().tdSlot == null)	//Move

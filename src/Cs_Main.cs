@@ -344,10 +344,10 @@ public class Cs_Main : MonoBehaviour
         lbLv.text = inLv.ToString();
         lbGold.text = Gold(inGold);
 
-        float lbGoldLenth = lbGold.text.Length;
+        float textLength = lbGold.text.Length;
         // Moves the gold icon left by 18 units per character. For example, "1.5 M" (5 characters)
         // gives -120.
-        tfGold.localPosition = new Vector2(-18f * lbGoldLenth - 30f, 0f);
+        tfGold.localPosition = new Vector2(-18f * textLength - 30f, 0f);
 
         if (inPrice == 0)
         {
@@ -470,8 +470,8 @@ public class Cs_Main : MonoBehaviour
 
         lbGold.text = Gold(inGold);
         Cs_Shop.instance.lbShopGold.text = Gold(inGold);
-        float lbGoldLenth = lbGold.text.Length;
-        tfGold.localPosition = new Vector2(-18f * lbGoldLenth - 30f, 0f);
+        float textLength = lbGold.text.Length;
+        tfGold.localPosition = new Vector2(-18f * textLength - 30f, 0f);
 
         PlayerPrefs.SetString("gold", inGold.ToString());
         PlayerPrefs.Save();
@@ -963,7 +963,7 @@ public class Cs_Main : MonoBehaviour
 
 
             PlayerPrefs.SetInt("lv", inLv);
-            goPnlist.Add(goPnLvUp); ;
+            goPnlist.Add(goPnLvUp);
             if (goPnLvUp == goPnlist[0])
             {
                 goPnLvUp.SetActive(true);

@@ -175,8 +175,8 @@ public class Cs_Stage2 : MonoBehaviour {
 		lbGold.text = Gold (inGold);
 
 		// Moves the icon 18 units left per label character plus 30, e.g. "4,000" puts it at -120.
-		float len = lbGold.text.Length;
-		tfGold.localPosition = new Vector2(-18f * len - 30f, 0f);
+		float textLength = lbGold.text.Length;
+		tfGold.localPosition = new Vector2(-18f * textLength - 30f, 0f);
 
 		if (inPrice == 0) {
 			lbPrice.text = "GET TOP!";
@@ -312,8 +312,8 @@ public class Cs_Stage2 : MonoBehaviour {
 		lbGold.text = Gold (inGold);
 		Cs_Shop.instance.lbShopGold.text = Gold (inGold);
 
-		float len = lbGold.text.Length;
-		tfGold.localPosition = new Vector2(-18f * len - 30f, 0f);
+		float textLength = lbGold.text.Length;
+		tfGold.localPosition = new Vector2(-18f * textLength - 30f, 0f);
 		PlayerPrefs.SetString ("s2gold", inGold.ToString ());
 		PlayerPrefs.Save ();
 	}
